@@ -1,0 +1,31 @@
+using NorvoNix.ViewModels;
+using NorvoNix.Views;
+using Rg.Plugins.Popup.Extensions;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace NorvoNix
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class RegisterPage2 : ContentPage
+	{
+        List<string> ListePieces = new List<string>();
+        public RegisterPage2 (Account account, ApplicationUser applicationUser, ObservableCollection<AccountType> accountType)
+		{
+			// This creates IdentityType, so it must run before ItemsSource is set.
+			InitializeComponent ();
+
+            BindingContext = new Register02ViewModel(account, applicationUser, accountType);
+
+            // Labels keep the order of accountType, so the picker's selected index points to the
+            // same position in accountType.
+            foreach (var e in accountType)
+            {
+                ListePieces.Add(e.Libelle);
+            }
+            IdentityType.ItemsSource = ListePieces;
+        }
+	}
+}
