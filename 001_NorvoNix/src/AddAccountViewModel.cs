@@ -41,6 +41,7 @@ namespace NorvoNix
             this.AccountType = accountType;
 
             NextAccountCommand = new Command(async () => await GetOTP(), () => !CanExecute);
+            BackToPreviosPageCommand = new Command(() => App.Current.MainPage = new HomePage(null), () => !CanExecute);
         }
 
         public bool CanExecute
@@ -51,6 +52,7 @@ namespace NorvoNix
                 canExecute = value;
                 OnPropertyChanged("CanExecute");
                 NextAccountCommand.ChangeCanExecute();
+                BackToPreviosPageCommand.ChangeCanExecute();
             }
         }
 
@@ -96,6 +98,7 @@ namespace NorvoNix
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
         public Command NextAccountCommand { get; }
+        public Command BackToPreviosPageCommand { get; }
 
         /// <summary>
         /// Sends step one of adding an account and moves to step two with the account the server

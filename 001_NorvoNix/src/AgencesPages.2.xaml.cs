@@ -4,14 +4,8 @@ using Xamarin.Forms.Xaml;
 
 namespace NorvoNix
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AgencesPages : ContentPage
     {
-        public AgencesPages()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the whole view tree in code: header and description size to content, the list row
         /// takes the rest.

@@ -5,14 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace NorvoNix
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ContactView : ContentView
     {
-        public ContactView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the whole tree in code, so this class needs no XAML-generated
         /// InitializeComponent. The description sits in grid row 1 and the list in row 2; row 0

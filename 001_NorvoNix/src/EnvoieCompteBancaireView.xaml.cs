@@ -1,7 +1,16 @@
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace NorvoNix {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EnvoieCompteBancaireView : ContentView {
+        public EnvoieCompteBancaireView() {
+            InitializeComponent();
+            AccountCarousel.ItemTemplate = new DataTemplate(new ff().LoadDataTemplate);
+            // The card-transfer view model fits: its send says coming soon.
+            BindingContext = new EnvoieVisaViewModel();
+        }
+
         private sealed partial class ff {
             /// <summary>
             /// Builds a new view tree on each call, so every list item gets its own labels, bound

@@ -433,7 +433,7 @@ namespace NorvoNix
 
                                         if (responseMake.IsSuccessStatusCode)
                                         {
-                                            var contentFromResponseMake = await response.Content.ReadAsStringAsync();
+                                            var contentFromResponseMake = await responseMake.Content.ReadAsStringAsync();
                                             Response apiResponseMake = JsonConvert.DeserializeObject<Response>(contentFromResponseMake);
 
                                             string apiResultMake = apiResponseMake.Data.ToString();

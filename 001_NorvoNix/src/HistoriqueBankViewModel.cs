@@ -55,6 +55,7 @@ namespace NorvoNix
             {
                 return !this.CanExecute;
             });
+            CurrentAccountChangeCommand = new Command(async () => await this.GetBankHistoryCurrentUser());
         }
 
         #region Properties

@@ -8,6 +8,7 @@ namespace NorvoNix
     {
         private sealed partial class fj
         {
+            internal object[] parentValues;
             /// <summary>
             /// Builds a fresh element tree on every call, so each item gets its own card. Views
             /// from one call must not be reused in another.

@@ -15,6 +15,15 @@ namespace NorvoNix
         private IndicatorView indicatorViewAccount;
         private FlexLayout AccountList;
 
+        public HistoriqueView()
+        {
+            InitializeComponent();
+            BindingContext = new HistoriqueBankViewModel();
+        }
+
+        private object CreateAccountItem() => new fj { parentValues = new object[] { this } }.LoadDataTemplate();
+        private object CreateHistoryItem() => new fk { parentValues = new object[] { this } }.LoadDataTemplate();
+
         /// <summary>
         /// Builds the layout in code; bindings use source this so they read the view's
         /// BindingContext.
@@ -60,7 +69,7 @@ namespace NorvoNix
                 },
                 ItemTemplate = new DataTemplate(CreateAccountItem)
             };
-            accountCarousel.SetBinding(CarouselView.CurrentItemChangedCommandProperty, new Binding("BindingContext.CurrentAccountChangeCommandd", source: this));
+            accountCarousel.SetBinding(CarouselView.CurrentItemChangedCommandProperty, new Binding("BindingContext.CurrentAccountChangeCommand", source: this));
             accountCarousel.SetBinding(CarouselView.CurrentItemProperty, new Binding("BindingContext.SelectedAccount", source: this));
             accountCarousel.SetBinding(ItemsView.ItemsSourceProperty, new Binding("BindingContext.UserAccountList", source: this));
 

@@ -7,6 +7,7 @@ namespace NorvoNix {
     public partial class HistoriqueView : ContentView {
 
         private sealed partial class fk {
+            internal object[] parentValues;
 
             internal object LoadDataTemplate() {
                 double smallSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));

@@ -16,6 +16,12 @@ namespace NorvoNix
 
     public partial class LoginPage : ContentPage
     {
+        Button Drapeau, NouveauCompte;
+        Entry Password;
+        ImageButton PasswordShow;
+        StackLayout test, ActivityIndicatorStack;
+        ActivityIndicator ActivityIndicatorform;
+
         #region Constructeur
 
         public LoginPage()
@@ -23,6 +29,7 @@ namespace NorvoNix
             // The whole view tree is built here, so Password exists before its opacity is set
             // below.
             this.InitializeComponent();
+            BindingContext = new LoginViewModel();
 
             // Opacity
             Password.Opacity = 0;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup;
-using Rg.Plugins.Popup.Extensions;
 
 namespace NorvoNix
 {
@@ -11,6 +10,7 @@ namespace NorvoNix
     public partial class RegisterPage1 : ContentPage
     {
         private List<string> ListePieces= new List<string>();
+        private Picker IdentityType;
         public RegisterPage1()
         {
             this.BindingContext = new Register01ViewModel();

@@ -3,14 +3,12 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using Xamarin.Forms.Xaml;
-using NorvoNix.Services;
 using System.Windows.Input;
 using Xamarin.CommunityToolkit.Behaviors;
 using Xamarin.CommunityToolkit.Extensions;
 
 namespace NorvoNix
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RegisterPage2 : ContentPage
     {
         public RegisterPage2()

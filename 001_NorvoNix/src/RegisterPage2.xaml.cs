@@ -1,6 +1,4 @@
 using NorvoNix.ViewModels;
-using NorvoNix.Views;
-using Rg.Plugins.Popup.Extensions;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Xamarin.Forms;
@@ -12,6 +10,7 @@ namespace NorvoNix
 	public partial class RegisterPage2 : ContentPage
 	{
         List<string> ListePieces = new List<string>();
+        Picker IdentityType;
         public RegisterPage2 (Account account, ApplicationUser applicationUser, ObservableCollection<AccountType> accountType)
 		{
 			// This creates IdentityType, so it must run before ItemsSource is set.

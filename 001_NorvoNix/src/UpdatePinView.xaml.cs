@@ -1,9 +1,6 @@
 using System;
-using NorvoNix.Services.XamarinService.MockData;
 using NorvoNix.ViewModels;
-using NorvoNix.Views;
 using Newtonsoft.Json.Linq;
-using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;

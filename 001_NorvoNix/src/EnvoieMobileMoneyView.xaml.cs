@@ -4,12 +4,12 @@ using Xamarin.Forms.Xaml;
 namespace NorvoNix
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class ContactView : ContentView
+    public partial class EnvoieMobileMoneyView : ContentView
     {
-        public ContactView()
-        { 
-            // Loads the compiled XAML, so any named elements stay null before this call.
+        public EnvoieMobileMoneyView()
+        {
             InitializeComponent();
+            BindingContext = new EnvoieMobileMoneyViewModel();
         }
     }
 }

@@ -1,0 +1,123 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+
+namespace NorvoNix
+{
+    public class AddAccountViewModelStape2 : System.ComponentModel.INotifyPropertyChanged
+    {
+        private bool canExecute;
+        private string otp;
+        private Account account;
+
+        public AddAccountViewModelStape2(Account account)
+        {
+            this.account = account;
+            ConfirmAccountCommand = new Command(async () => await ConfirmAccount(), () => !CanExecute);
+            BackToPreviosPageCommand = new Command(async () => await BackToPreviosPage(), () => !CanExecute);
+        }
+
+        public bool CanExecute
+        {
+            get { return canExecute; }
+            set
+            {
+                canExecute = value;
+                OnPropertyChanged();
+                ConfirmAccountCommand.ChangeCanExecute();
+                BackToPreviosPageCommand.ChangeCanExecute();
+            }
+        }
+        public string OTP { get { return otp; } set { otp = value; OnPropertyChanged(); } }
+
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        public Command ConfirmAccountCommand { get; }
+        public Command BackToPreviosPageCommand { get; }
+
+        void OnPropertyChanged([CallerMemberName] string name = "")
+        {
+            PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(name));
+        }
+
+        async Task PopUp(DynamicPopUpViewModel.EnumTitleType title, string message)
+        {
+            var popup = new DynamicPopUpPage(title, message, DynamicPopUpViewModel.EnumInputType.Ok);
+            await PopupNavigation.Instance.PushAsync(popup);
+            await popup.PopupClosedTask;
+            await PopupNavigation.Instance.PopAllAsync();
+        }
+
+        async Task ConfirmAccount()
+        {
+            CanExecute = true;
+            try
+            {
+                if (string.IsNullOrEmpty(OTP))
+                {
+                    await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.ErrorEmptyEntry);
+                    return;
+                }
+                var param = new { account.AccountNumber, account.AccountTypeId, UserId = Session.UserId, Otp = OTP };
+                var client = new HttpClient();
+                var content = new StringContent(JsonConvert.SerializeObject(param));
+                content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+                client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Session.Token);
+                var response = await client.PostAsync(new Uri(new ApiParameter().ServeurName + "/Accounts/AddBankAccountStepTwo"), content);
+                var obj1 = JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync());
+                if (!response.IsSuccessStatusCode)
+                {
+                    await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, obj1.Message);
+                    return;
+                }
+                if (string.IsNullOrEmpty(obj1.Data?.ToString()))
+                {
+                    await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.AddAccountFaild);
+                    return;
+                }
+                await PopUp(DynamicPopUpViewModel.EnumTitleType.Success, Resources.AppResource.SuccessAddAccount);
+                App.Current.MainPage = new HomePage(null);
+            }
+            catch (Exception ex)
+            {
+                await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, ex.Message);
+            }
+            finally
+            {
+                CanExecute = false;
+            }
+        }
+
+        async Task BackToPreviosPage()
+        {
+            CanExecute = true;
+            try
+            {
+                var httpClient = new HttpClient();
+                httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+                var response = await httpClient.GetAsync(new ApiParameter().ServeurName + "/Accounts/GetAccoutType");
+                var res = response.IsSuccessStatusCode ? JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync()).Data?.ToString() : null;
+                if (string.IsNullOrEmpty(res))
+                {
+                    await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.ErrorGetAccountType);
+                    return;
+                }
+                App.Current.MainPage = new HomePage(new AddAccountViewStape1(JsonConvert.DeserializeObject<ObservableCollection<AccountType>>(res)));
+            }
+            catch (Exception ex)
+            {
+                await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, ex.Message);
+            }
+            finally
+            {
+                CanExecute = false;
+            }
+        }
+    }
+}

@@ -1,0 +1,95 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Net.Http;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+
+namespace NorvoNix.ViewModels
+{
+    public class Register01ViewModel : System.ComponentModel.INotifyPropertyChanged
+    {
+        private bool canExecute;
+        private bool edite = true;
+        private Account newAccount = new Account();
+        private ApplicationUser newApplicationUser = new ApplicationUser();
+
+        public Register01ViewModel()
+        {
+            NextAccountCommand = new Command(async () => await NextAccount(), () => !CanExecute);
+            BackToLoginCommand = new Command(() => App.Current.MainPage = new LoginPage(), () => !CanExecute);
+        }
+
+        public bool CanExecute
+        {
+            get { return canExecute; }
+            set
+            {
+                canExecute = value;
+                OnPropertyChanged();
+                NextAccountCommand.ChangeCanExecute();
+                BackToLoginCommand.ChangeCanExecute();
+            }
+        }
+        public bool Edite { get { return edite; } set { edite = value; OnPropertyChanged(); } }
+        public Account NewAccount { get { return newAccount; } set { newAccount = value; OnPropertyChanged(); } }
+        public ApplicationUser NewApplicationUser { get { return newApplicationUser; } set { newApplicationUser = value; OnPropertyChanged(); } }
+
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        public Command NextAccountCommand { get; }
+        public Command BackToLoginCommand { get; }
+
+        void OnPropertyChanged([CallerMemberName] string name = "")
+        {
+            PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(name));
+        }
+
+        async Task PopUp(string message)
+        {
+            var popup = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Faild, message, DynamicPopUpViewModel.EnumInputType.Ok);
+            await PopupNavigation.Instance.PushAsync(popup);
+            await popup.PopupClosedTask;
+            await PopupNavigation.Instance.PopAllAsync();
+        }
+
+        async Task NextAccount()
+        {
+            Edite = false;
+            CanExecute = true;
+            try
+            {
+                if (string.IsNullOrEmpty(NewAccount.PhoneNumber) || string.IsNullOrEmpty(NewApplicationUser.IdentityType) || string.IsNullOrEmpty(NewApplicationUser.IdentityNumber))
+                {
+                    await PopUp(Resources.AppResource.ErrorEmptyEntry);
+                    return;
+                }
+                if (!EntryValidator.IsValidPhoneNumber(NewAccount.PhoneNumber))
+                {
+                    await PopUp(Resources.AppResource.ErrorPhoneNumber);
+                    return;
+                }
+                var httpClient = new HttpClient();
+                httpClient.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
+                var response = await httpClient.GetAsync(new ApiParameter().ServeurName + "/Accounts/GetAccoutType");
+                var res = response.IsSuccessStatusCode ? JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync()).Data?.ToString() : null;
+                if (string.IsNullOrEmpty(res))
+                {
+                    await PopUp(Resources.AppResource.ErrorGetAccountType);
+                    return;
+                }
+                App.Current.MainPage = new RegisterPage2(NewAccount, NewApplicationUser, JsonConvert.DeserializeObject<ObservableCollection<AccountType>>(res));
+            }
+            catch (Exception ex)
+            {
+                await PopUp(ex.Message);
+            }
+            finally
+            {
+                CanExecute = false;
+                Edite = true;
+            }
+        }
+    }
+}

@@ -1,0 +1,110 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+
+namespace NorvoNix.ViewModels
+{
+    public class Register02ViewModel : System.ComponentModel.INotifyPropertyChanged
+    {
+        private bool canExecute;
+        private string typeCompte;
+        private ObservableCollection<AccountType> accountType;
+
+        public Register02ViewModel(Account account, ApplicationUser applicationUser, ObservableCollection<AccountType> accountType)
+        {
+            NewAccount = account;
+            NewApplicationUser = applicationUser;
+            this.accountType = accountType;
+            NextAccountCommand = new Command(async () => await Register(), () => !CanExecute);
+            BackToPreviosPageCommand = new Command(() => App.Current.MainPage = new RegisterPage1(), () => !CanExecute);
+        }
+
+        public bool CanExecute
+        {
+            get { return canExecute; }
+            set
+            {
+                canExecute = value;
+                OnPropertyChanged();
+                NextAccountCommand.ChangeCanExecute();
+                BackToPreviosPageCommand.ChangeCanExecute();
+            }
+        }
+        public Account NewAccount { get; }
+        public ApplicationUser NewApplicationUser { get; }
+        public string TypeCompte { get { return typeCompte; } set { typeCompte = value; OnPropertyChanged(); } }
+
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        public Command NextAccountCommand { get; }
+        public Command BackToPreviosPageCommand { get; }
+
+        void OnPropertyChanged([CallerMemberName] string name = "")
+        {
+            PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(name));
+        }
+
+        async Task PopUp(DynamicPopUpViewModel.EnumTitleType title, string message)
+        {
+            var popup = new DynamicPopUpPage(title, message, DynamicPopUpViewModel.EnumInputType.Ok);
+            await PopupNavigation.Instance.PushAsync(popup);
+            await popup.PopupClosedTask;
+            await PopupNavigation.Instance.PopAllAsync();
+        }
+
+        async Task Register()
+        {
+            CanExecute = true;
+            try
+            {
+                var type = accountType.LastOrDefault(t => t.Libelle == TypeCompte);
+                if (type == null || string.IsNullOrEmpty(NewAccount.AccountNumber) || string.IsNullOrEmpty(NewApplicationUser.AgentCode))
+                {
+                    await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.ErrorEmptyEntry);
+                    return;
+                }
+                var param = new
+                {
+                    Phone = NewAccount.PhoneNumber,
+                    NewApplicationUser.IdentityType,
+                    NewApplicationUser.IdentityNumber,
+                    AccountTypeId = type.Id,
+                    NewAccount.AccountNumber,
+                    NewApplicationUser.AgentCode
+                };
+                var client = new HttpClient();
+                var content = new StringContent(JsonConvert.SerializeObject(param));
+                content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+                client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+                var response = await client.PostAsync(new Uri(new ApiParameter().ServeurName + "/Authenticate/Register"), content);
+                var obj1 = JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync());
+                if (!response.IsSuccessStatusCode)
+                {
+                    await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, obj1.Message);
+                    return;
+                }
+                if (string.IsNullOrEmpty(obj1.Data?.ToString()))
+                {
+                    await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.CallAPIFaild);
+                    return;
+                }
+                await PopUp(DynamicPopUpViewModel.EnumTitleType.Success, obj1.Data.ToString());
+                App.Current.MainPage = new LoginPage();
+            }
+            catch (Exception ex)
+            {
+                await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, ex.Message);
+            }
+            finally
+            {
+                CanExecute = false;
+            }
+        }
+    }
+}

@@ -1,0 +1,95 @@
+using System;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+
+namespace NorvoNix
+{
+    public class UpdatePinViewModel : System.ComponentModel.INotifyPropertyChanged
+    {
+        private bool canExecute;
+        private string lassPin;
+        private string newPin;
+        private string confirmPin;
+
+        public UpdatePinViewModel()
+        {
+            ChangePinCommand = new Command(async () => await ChangePin(), () => !CanExecute);
+        }
+
+        public bool CanExecute
+        {
+            get { return canExecute; }
+            set
+            {
+                canExecute = value;
+                OnPropertyChanged();
+                ChangePinCommand.ChangeCanExecute();
+            }
+        }
+        public string LassPin { get { return lassPin; } set { lassPin = value; OnPropertyChanged(); } }
+        public string NewPin { get { return newPin; } set { newPin = value; OnPropertyChanged(); } }
+        public string ConfirmPin { get { return confirmPin; } set { confirmPin = value; OnPropertyChanged(); } }
+
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        public Command ChangePinCommand { get; }
+
+        void OnPropertyChanged([CallerMemberName] string name = "")
+        {
+            PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(name));
+        }
+
+        async Task PopUp(DynamicPopUpViewModel.EnumTitleType title, string message)
+        {
+            var popup = new DynamicPopUpPage(title, message, DynamicPopUpViewModel.EnumInputType.Ok);
+            await PopupNavigation.Instance.PushAsync(popup);
+            await popup.PopupClosedTask;
+            await PopupNavigation.Instance.PopAllAsync();
+        }
+
+        async Task ChangePin()
+        {
+            CanExecute = true;
+            try
+            {
+                if (string.IsNullOrEmpty(LassPin) || string.IsNullOrEmpty(NewPin) || string.IsNullOrEmpty(ConfirmPin))
+                {
+                    await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.ErrorEmptyEntry);
+                    return;
+                }
+                if (NewPin != ConfirmPin)
+                {
+                    await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.ErrorPinNotMatch);
+                    return;
+                }
+                var param = new { UserId = Session.UserId, OldPin = LassPin, NewPin };
+                var client = new HttpClient();
+                var content = new StringContent(JsonConvert.SerializeObject(param));
+                content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+                client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Session.Token);
+                var response = await client.PostAsync(new Uri(new ApiParameter().ServeurName + "/Authenticate/ChangePin"), content);
+                var obj1 = JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync());
+                if (!response.IsSuccessStatusCode || string.IsNullOrEmpty(obj1.Data?.ToString()))
+                {
+                    await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, obj1.Message ?? Resources.AppResource.CallAPIFaild);
+                    return;
+                }
+                LassPin = NewPin = ConfirmPin = null;
+                await PopUp(DynamicPopUpViewModel.EnumTitleType.Success, Resources.AppResource.SuccessChangePin);
+            }
+            catch (Exception ex)
+            {
+                await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, ex.Message);
+            }
+            finally
+            {
+                CanExecute = false;
+            }
+        }
+    }
+}
