@@ -47,6 +47,8 @@ namespace Xamarin.Forms.Platform.Headless
                 string line;
                 while (!Forms.Quit && (line = input.ReadLine()) != null && line.Trim() != "q")
                 {
+                    if (line.Trim() == "")
+                        continue;
                     Console.Out.WriteLine("> " + line);
                     Do(line.Trim());
                     Console.Out.Write(Settle());
@@ -189,7 +191,7 @@ namespace Xamarin.Forms.Platform.Headless
                 Enable(child);
         }
 
-        static string Img(ImageSource source) => "img:" + (source as FileImageSource)?.File;
+        static string Img(ImageSource source) => source == null ? "button" : "img:" + ((source as FileImageSource)?.File ?? "?");
 
         // Labels inside a tappable view or an item are read as that line's text (sink).
         static void Walk(Element e, List<string> sink, string indent)
