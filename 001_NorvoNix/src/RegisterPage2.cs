@@ -106,7 +106,7 @@ namespace NorvoNix
                 TextColor = Color.Black,
                 TitleColor = Color.Gray
             };
-            identityPicker.SetBinding(Picker.TitleProperty, Translate("TypePieceIdentite"));
+            identityPicker.SetBinding(Picker.TitleProperty, Translate("TypeCompte"));
             identityPicker.SetBinding(Picker.SelectedItemProperty, "TypeCompte");
             IdentityType = identityPicker;
 

@@ -50,7 +50,7 @@ public class Bank
 
     void SendOtp(string key, string phone)
     {
-        var o = RandomNumberGenerator.GetInt32(0, 1000000).ToString("D6");
+        var o = RandomNumberGenerator.GetInt32(0, 10000).ToString("D4");
         otps[key] = sms[phone] = o;
         Console.WriteLine($"SMS to {phone}: {o}");
     }

@@ -34,7 +34,7 @@ namespace Xamarin.Forms.Platform.Headless
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(subscriber, Page.ActionSheetSignalName, (p, a) => dialogs.Add(a));
         }
 
-        // Shows the screen, then reads `<n>` (tap), `<n> <text>` (type or pick), a button's text, or `q` (quit).
+        // Shows the screen, then reads `<n>` (tap), `<n> <text>` (type or pick), a button's text, `q` (quit), or an empty line (the main thread's posted work runs, the screen shows again).
         public static void Run(TextReader input, TextWriter output)
         {
             var oldOut = Console.Out;
@@ -47,10 +47,9 @@ namespace Xamarin.Forms.Platform.Headless
                 string line;
                 while (!Forms.Quit && (line = input.ReadLine()) != null && line.Trim() != "q")
                 {
-                    if (line.Trim() == "")
-                        continue;
                     Console.Out.WriteLine("> " + line);
-                    Do(line.Trim());
+                    if (line.Trim() != "")
+                        Do(line.Trim());
                     Console.Out.Write(Settle());
                 }
             }
@@ -220,7 +219,7 @@ namespace Xamarin.Forms.Platform.Headless
                     break;
                 case InputView i:
                     var shownText = i is Entry en && en.IsPassword ? new string('*', i.Text?.Length ?? 0) : i.Text;
-                    Add(indent + "{" + i.Placeholder + ": " + shownText + "}", s => i.Text = s ?? "");
+                    Add(indent + "{" + i.Placeholder + ": " + shownText + "}" + (i.Opacity == 0 ? " (invisible)" : ""), s => i.Text = s ?? "");
                     break;
                 case Button b:
                     Add(indent + "[" + (string.IsNullOrEmpty(b.Text) ? Img(b.ImageSource) : b.UpdateFormsText(b.Text, b.TextTransform)) + "]" + (b.IsEnabled ? "" : " (disabled)"),
