@@ -26,6 +26,9 @@ namespace NorvoNix.Tests
         readonly WebApplication server;
         int shown;
 
+        // Test threads block while the screen settles; the app's timers must still find a pool thread.
+        static Phone() => ThreadPool.SetMinThreads(32, 32);
+
         public Phone()
         {
             server = BankServerApp.Build(0);

@@ -17,8 +17,6 @@ namespace Xamarin.Essentials
             return Task.CompletedTask;
         }
 
-        public static bool Remove(string key) => values.Remove(key);
-
         public static void RemoveAll() => values.Clear();
     }
 

@@ -61,7 +61,7 @@ namespace Xamarin.Forms.Platform.Headless
             }
         }
 
-        // Runs the main thread's work until the screen has not changed for 200 ms and nothing shown is busy (at most 10 s).
+        // Runs the main thread's work until the screen has not changed for 200 ms, nothing shown is busy and no work waits for a thread (at most 10 s).
         static string Settle()
         {
             var total = Stopwatch.StartNew();
@@ -76,7 +76,7 @@ namespace Xamarin.Forms.Platform.Headless
                     last = text;
                     still.Restart();
                 }
-                else if ((!busy && still.ElapsedMilliseconds >= 200 && Forms.Loop.IsEmpty) || total.ElapsedMilliseconds > 10000 || Forms.Quit)
+                else if ((!busy && still.ElapsedMilliseconds >= 200 && Forms.Loop.IsEmpty && ThreadPool.PendingWorkItemCount == 0) || total.ElapsedMilliseconds > 10000 || Forms.Quit)
                     return text;
             }
         }
@@ -158,6 +158,8 @@ namespace Xamarin.Forms.Platform.Headless
                 Add(s.Title, null);
             foreach (var b in new[] { s.Destruction }.Concat(s.Buttons).Append(s.Cancel).Where(b => b != null))
                 Add("[" + b + "]", _ => Answer(() => s.SetResult(b)));
+            // A touch outside the sheet dismisses it with no choice.
+            Add("(outside)", _ => Answer(() => s.SetResult(null)));
             return "action sheet";
         }
 
@@ -250,7 +252,10 @@ namespace Xamarin.Forms.Platform.Headless
                     break;
                 default:
                     if (e is RefreshView rv)
+                    {
+                        busy |= rv.IsRefreshing;
                         Add(indent + "(pull to refresh)", _ => rv.IsRefreshing = true);
+                    }
                     foreach (var child in ((IElementController)e).LogicalChildren.ToList())
                         Walk(child, sink, indent);
                     break;
