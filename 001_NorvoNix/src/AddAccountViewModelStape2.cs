@@ -5,7 +5,6 @@ using System.Net.Http.Headers;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
 namespace NorvoNix
@@ -45,13 +44,6 @@ namespace NorvoNix
             PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(name));
         }
 
-        async Task PopUp(DynamicPopUpViewModel.EnumTitleType title, string message)
-        {
-            var popup = new DynamicPopUpPage(title, message, DynamicPopUpViewModel.EnumInputType.Ok);
-            await PopupNavigation.Instance.PushAsync(popup);
-            await popup.PopupClosedTask;
-            await PopupNavigation.Instance.PopAllAsync();
-        }
 
         async Task ConfirmAccount()
         {
@@ -60,33 +52,28 @@ namespace NorvoNix
             {
                 if (string.IsNullOrEmpty(OTP))
                 {
-                    await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.ErrorEmptyEntry);
+                    await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.ErrorEmptyEntry);
                     return;
                 }
                 var param = new { account.AccountNumber, account.AccountTypeId, UserId = Session.UserId, Otp = OTP };
-                var client = new HttpClient();
-                var content = new StringContent(JsonConvert.SerializeObject(param));
-                content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-                client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Session.Token);
-                var response = await client.PostAsync(new Uri(new ApiParameter().ServeurName + "/Accounts/AddBankAccountStepTwo"), content);
+                var response = await new ApiParameter().PostAsync("/Accounts/AddBankAccountStepTwo", param);
                 var obj1 = JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync());
                 if (!response.IsSuccessStatusCode)
                 {
-                    await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, obj1.Message);
+                    await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, obj1.Message);
                     return;
                 }
                 if (string.IsNullOrEmpty(obj1.Data?.ToString()))
                 {
-                    await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.AddAccountFaild);
+                    await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.AddAccountFaild);
                     return;
                 }
-                await PopUp(DynamicPopUpViewModel.EnumTitleType.Success, Resources.AppResource.SuccessAddAccount);
+                await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Success, Resources.AppResource.SuccessAddAccount);
                 App.Current.MainPage = new HomePage(null);
             }
             catch (Exception ex)
             {
-                await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, ex.Message);
+                await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, ex.Message);
             }
             finally
             {
@@ -105,14 +92,14 @@ namespace NorvoNix
                 var res = response.IsSuccessStatusCode ? JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync()).Data?.ToString() : null;
                 if (string.IsNullOrEmpty(res))
                 {
-                    await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.ErrorGetAccountType);
+                    await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.ErrorGetAccountType);
                     return;
                 }
                 App.Current.MainPage = new HomePage(new AddAccountViewStape1(JsonConvert.DeserializeObject<ObservableCollection<AccountType>>(res)));
             }
             catch (Exception ex)
             {
-                await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, ex.Message);
+                await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, ex.Message);
             }
             finally
             {

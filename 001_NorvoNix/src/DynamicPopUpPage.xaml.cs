@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -30,6 +31,17 @@ namespace NorvoNix
             // OnDisappearing casts BindingContext back to this type.
             this.BindingContext = new DynamicPopUpViewModel(title, message, inputType);
 		}
+
+        /// <summary>
+        /// Shows a popup with an OK button and waits until it is closed.
+        /// </summary>
+        public static async Task Show(DynamicPopUpViewModel.EnumTitleType title, string message)
+        {
+            var popup = new DynamicPopUpPage(title, message, DynamicPopUpViewModel.EnumInputType.Ok);
+            await PopupNavigation.Instance.PushAsync(popup);
+            await popup.PopupClosedTask;
+            await PopupNavigation.Instance.PopAllAsync();
+        }
 
         /// <summary>
         /// OnAppearing

@@ -4,7 +4,6 @@ using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
 namespace NorvoNix.ViewModels
@@ -46,13 +45,6 @@ namespace NorvoNix.ViewModels
             PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(name));
         }
 
-        async Task PopUp(string message)
-        {
-            var popup = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Faild, message, DynamicPopUpViewModel.EnumInputType.Ok);
-            await PopupNavigation.Instance.PushAsync(popup);
-            await popup.PopupClosedTask;
-            await PopupNavigation.Instance.PopAllAsync();
-        }
 
         async Task NextAccount()
         {
@@ -62,12 +54,12 @@ namespace NorvoNix.ViewModels
             {
                 if (string.IsNullOrEmpty(NewAccount.PhoneNumber) || string.IsNullOrEmpty(NewApplicationUser.IdentityType) || string.IsNullOrEmpty(NewApplicationUser.IdentityNumber))
                 {
-                    await PopUp(Resources.AppResource.ErrorEmptyEntry);
+                    await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.ErrorEmptyEntry);
                     return;
                 }
                 if (!EntryValidator.IsValidPhoneNumber(NewAccount.PhoneNumber))
                 {
-                    await PopUp(Resources.AppResource.ErrorPhoneNumber);
+                    await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.ErrorPhoneNumber);
                     return;
                 }
                 var httpClient = new HttpClient();
@@ -76,14 +68,14 @@ namespace NorvoNix.ViewModels
                 var res = response.IsSuccessStatusCode ? JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync()).Data?.ToString() : null;
                 if (string.IsNullOrEmpty(res))
                 {
-                    await PopUp(Resources.AppResource.ErrorGetAccountType);
+                    await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.ErrorGetAccountType);
                     return;
                 }
                 App.Current.MainPage = new RegisterPage2(NewAccount, NewApplicationUser, JsonConvert.DeserializeObject<ObservableCollection<AccountType>>(res));
             }
             catch (Exception ex)
             {
-                await PopUp(ex.Message);
+                await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, ex.Message);
             }
             finally
             {

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
 namespace NorvoNix.ViewModels
@@ -50,13 +47,6 @@ namespace NorvoNix.ViewModels
             PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(name));
         }
 
-        async Task PopUp(DynamicPopUpViewModel.EnumTitleType title, string message)
-        {
-            var popup = new DynamicPopUpPage(title, message, DynamicPopUpViewModel.EnumInputType.Ok);
-            await PopupNavigation.Instance.PushAsync(popup);
-            await popup.PopupClosedTask;
-            await PopupNavigation.Instance.PopAllAsync();
-        }
 
         async Task Register()
         {
@@ -66,7 +56,7 @@ namespace NorvoNix.ViewModels
                 var type = accountType.LastOrDefault(t => t.Libelle == TypeCompte);
                 if (type == null || string.IsNullOrEmpty(NewAccount.AccountNumber) || string.IsNullOrEmpty(NewApplicationUser.AgentCode))
                 {
-                    await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.ErrorEmptyEntry);
+                    await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.ErrorEmptyEntry);
                     return;
                 }
                 var param = new
@@ -78,28 +68,24 @@ namespace NorvoNix.ViewModels
                     NewAccount.AccountNumber,
                     NewApplicationUser.AgentCode
                 };
-                var client = new HttpClient();
-                var content = new StringContent(JsonConvert.SerializeObject(param));
-                content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-                client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                var response = await client.PostAsync(new Uri(new ApiParameter().ServeurName + "/Authenticate/Register"), content);
+                var response = await new ApiParameter().PostAsync("/Authenticate/Register", param);
                 var obj1 = JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync());
                 if (!response.IsSuccessStatusCode)
                 {
-                    await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, obj1.Message);
+                    await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, obj1.Message);
                     return;
                 }
                 if (string.IsNullOrEmpty(obj1.Data?.ToString()))
                 {
-                    await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.CallAPIFaild);
+                    await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.CallAPIFaild);
                     return;
                 }
-                await PopUp(DynamicPopUpViewModel.EnumTitleType.Success, obj1.Data.ToString());
+                await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Success, obj1.Data.ToString());
                 App.Current.MainPage = new LoginPage();
             }
             catch (Exception ex)
             {
-                await PopUp(DynamicPopUpViewModel.EnumTitleType.Faild, ex.Message);
+                await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, ex.Message);
             }
             finally
             {

@@ -1,4 +1,8 @@
 using System;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
 
 namespace NorvoNix
 {
@@ -21,5 +25,19 @@ namespace NorvoNix
         /// The bank server's address, from the NORVONIX_SERVER setting (this machine by default).
         /// </summary>
         public string ServeurName { get; } = Environment.GetEnvironmentVariable("NORVONIX_SERVER") ?? "http://127.0.0.1:5080";
+
+        /// <summary>
+        /// Posts the parameters as JSON to the route, with the session's token when there is one.
+        /// </summary>
+        public Task<HttpResponseMessage> PostAsync(string route, object param)
+        {
+            var client = new HttpClient();
+            var content = new StringContent(JsonConvert.SerializeObject(param));
+            content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+            client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+            if (Session.Token != null)
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Session.Token);
+            return client.PostAsync(new Uri(ServeurName + route), content);
+        }
     }
 }
