@@ -1,7 +1,4 @@
 using System;
-using System.Collections.ObjectModel;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
@@ -86,16 +83,13 @@ namespace NorvoNix
             CanExecute = true;
             try
             {
-                var httpClient = new HttpClient();
-                httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                var response = await httpClient.GetAsync(new ApiParameter().ServeurName + "/Accounts/GetAccoutType");
-                var res = response.IsSuccessStatusCode ? JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync()).Data?.ToString() : null;
-                if (string.IsNullOrEmpty(res))
+                var types = await new ApiParameter().GetAccountTypesAsync();
+                if (types == null)
                 {
                     await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.ErrorGetAccountType);
                     return;
                 }
-                App.Current.MainPage = new HomePage(new AddAccountViewStape1(JsonConvert.DeserializeObject<ObservableCollection<AccountType>>(res)));
+                App.Current.MainPage = new HomePage(new AddAccountViewStape1(types));
             }
             catch (Exception ex)
             {

@@ -1,9 +1,6 @@
 using System;
-using System.Collections.ObjectModel;
-using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using Newtonsoft.Json;
 using Xamarin.Forms;
 
 namespace NorvoNix.ViewModels
@@ -62,16 +59,13 @@ namespace NorvoNix.ViewModels
                     await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.ErrorPhoneNumber);
                     return;
                 }
-                var httpClient = new HttpClient();
-                httpClient.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
-                var response = await httpClient.GetAsync(new ApiParameter().ServeurName + "/Accounts/GetAccoutType");
-                var res = response.IsSuccessStatusCode ? JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync()).Data?.ToString() : null;
-                if (string.IsNullOrEmpty(res))
+                var types = await new ApiParameter().GetAccountTypesAsync();
+                if (types == null)
                 {
                     await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.ErrorGetAccountType);
                     return;
                 }
-                App.Current.MainPage = new RegisterPage2(NewAccount, NewApplicationUser, JsonConvert.DeserializeObject<ObservableCollection<AccountType>>(res));
+                App.Current.MainPage = new RegisterPage2(NewAccount, NewApplicationUser, types);
             }
             catch (Exception ex)
             {

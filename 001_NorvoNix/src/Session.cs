@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
@@ -38,6 +39,18 @@ namespace NorvoNix
             if (Session.Token != null)
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Session.Token);
             return client.PostAsync(new Uri(ServeurName + route), content);
+        }
+
+        /// <summary>
+        /// The account types the server offers, or null when it gives none.
+        /// </summary>
+        public async Task<ObservableCollection<AccountType>> GetAccountTypesAsync()
+        {
+            var client = new HttpClient();
+            client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+            var response = await client.GetAsync(ServeurName + "/Accounts/GetAccoutType");
+            var res = response.IsSuccessStatusCode ? JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync()).Data?.ToString() : null;
+            return string.IsNullOrEmpty(res) ? null : JsonConvert.DeserializeObject<ObservableCollection<AccountType>>(res);
         }
     }
 }
