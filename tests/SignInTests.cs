@@ -54,6 +54,8 @@ namespace NorvoNix.Tests
             p.Tap("[OK]");
             Refused(p, "12345", Phone.Pass, "Numéro de téléphone invalide.");
             Refused(p, Phone.Tel, "azerty", "Le mot de passe doit avoir au moins 6 caractères");
+            // A number and password written in the code get no session of their own.
+            Refused(p, "699000000", "Google", "Le mot de passe doit avoir au moins 6 caractères");
             Refused(p, Phone.Tel, Phone.Pass, "Aucun certificat pour ce téléphone");
             p.AddTerminal();
             Refused(p, Phone.Tel, "Azerty@2", "Incorrect phone number or password");
@@ -64,28 +66,22 @@ namespace NorvoNix.Tests
         }
 
         [Fact]
-        public void StoreReviewAccountSignsInWithoutServer()
-        {
-            using var p = new Phone();
-            p.Type("Téléphone", "699000000");
-            p.Type("Mot de passe", "Google");
-            p.Tap("[Se connecter]");
-            p.Has("--- HomePage ---");
-            Assert.Equal("PlayStore", Session.LastName);
-        }
-
-        [Fact]
-        public void ForgotPasswordAndShowPassword()
+        public void ForgotPasswordShowPasswordAndLoginForm()
         {
             using var p = new Phone();
             p.Tap("[Mot de passe oublié ?]");
             p.Has("Pour réinitialiser votre mot de passe, rendez-vous dans votre agence.");
             p.Tap("[OK]");
-            p.Has("{Mot de passe: } (invisible)");
+            p.Type("Mot de passe", Phone.Pass);
+            p.Has("{Mot de passe: ********}");
             p.Tap("[img:baseline_visibility_off");
-            Assert.DoesNotContain("(invisible)", p.Screen);
+            p.Has("{Mot de passe: " + Phone.Pass + "}");
             p.Tap("[img:baseline_visibility_off");
-            p.Has("{Mot de passe: } (invisible)");
+            p.Has("{Mot de passe: ********}");
+            p.Tap("[img:baseline_keyboard_arrow_down");
+            Assert.DoesNotContain("{Téléphone", p.Screen);
+            p.Tap("[Connexion]");
+            p.Has("{Téléphone: }");
         }
 
         [Fact]

@@ -33,13 +33,13 @@ namespace NorvoNix
 
         public AchatCreditViewModel()
         {
-            // Both loads start on the thread pool without being awaited, so the constructor
+            // Both loads are posted to the main thread without being awaited, so the constructor
             // returns at once and the lists fill in later.
-            Task.Run(async () =>
+            Device.BeginInvokeOnMainThread(async () =>
             {
                 await GetAccountForCurrentUser();
             });
-            Task.Run(async () =>
+            Device.BeginInvokeOnMainThread(async () =>
             {
                 await ReloadOperateur();
             });
@@ -270,7 +270,7 @@ namespace NorvoNix
 
                 String url = new ApiParameter().ServeurName + "/Airetimes/Init";
 
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
 
                 var content = new StringContent(JsonConvert.SerializeObject(param));
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
@@ -278,7 +278,7 @@ namespace NorvoNix
                 // The token is read from Session at call time, so a token refreshed since the page
                 // opened is still used.
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", NorvoNix.Session.Token);
-                var response = await client.PostAsync(new Uri(url), content);
+                using var response = await client.PostAsync(new Uri(url), content);
                 if (response.IsSuccessStatusCode)
                 {
                     var responseString = await response.Content.ReadAsStringAsync();
@@ -287,7 +287,7 @@ namespace NorvoNix
                     // If Data is null, ToString throws. The outer catch then shows the exception
                     // message.
                     var hashData = obj1.Data.ToString();
-                    if (obj1.Status.ToString() != DonneesStatiques.APIResponseType["SUCCES"])
+                    if (obj1.Status.ToString() == DonneesStatiques.APIResponseType["SUCCES"])
                     {
 
                         if (!String.IsNullOrEmpty(hashData))
@@ -325,20 +325,20 @@ namespace NorvoNix
 
                                 String url1 = new ApiParameter().ServeurName + "/Airetimes/Make";
 
-                                HttpClient client1 = new HttpClient();
+                                using HttpClient client1 = new HttpClient();
 
                                 var content1 = new StringContent(JsonConvert.SerializeObject(param1));
                                 content1.Headers.ContentType = new MediaTypeHeaderValue("application/json");
                                 client1.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                                 client1.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", NorvoNix.Session.Token);
-                                var response1 = await client1.PostAsync(new Uri(url1), content1);
+                                using var response1 = await client1.PostAsync(new Uri(url1), content1);
                                 if (response1.IsSuccessStatusCode)
                                 {
                                     var responseString1 = await response1.Content.ReadAsStringAsync();
 
                                     var obj2 = JsonConvert.DeserializeObject<Response>(responseString1);
                                     var hash = obj2.Data.ToString();
-                                    if (obj2.Status.ToString() != DonneesStatiques.APIResponseType["SUCCES"])
+                                    if (obj2.Status.ToString() == DonneesStatiques.APIResponseType["SUCCES"])
                                     {
 
 
@@ -354,7 +354,7 @@ namespace NorvoNix
                                     }
                                     else
                                     {
-                                        DynamicPopUpPage popup = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Success, Resources.AppResource.FaildTransaction, DynamicPopUpViewModel.EnumInputType.Ok);
+                                        DynamicPopUpPage popup = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.FaildTransaction, DynamicPopUpViewModel.EnumInputType.Ok);
                                         await PopupNavigation.Instance.PushAsync(popup);
                                         var result1 = await popup.PopupClosedTask;
                                         await PopupNavigation.Instance.PopAllAsync();
@@ -446,14 +446,14 @@ namespace NorvoNix
 
                 String url = new ApiParameter().ServeurName + "/Accounts/ListAccout";
 
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
 
 
                 var content = new StringContent("");
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", NorvoNix.Session.Token);
-                var response = await client.GetAsync(url + "?UserId=" + Session.UserId);
+                using var response = await client.GetAsync(url + "?UserId=" + Session.UserId);
 
                 if (response.IsSuccessStatusCode)
                 {

@@ -143,13 +143,13 @@ namespace NorvoNix
 
                 String url = new ApiParameter().ServeurName + "/Accounts/AddBankAccountStepOne";
 
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
 
                 var content = new StringContent(JsonConvert.SerializeObject(param));
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", NorvoNix.Session.Token);
-                var response = await client.PostAsync(new Uri(url), content);
+                using var response = await client.PostAsync(new Uri(url), content);
                 if (response.IsSuccessStatusCode)
                 {
                     var responseString = await response.Content.ReadAsStringAsync();

@@ -21,7 +21,7 @@ namespace NorvoNix
 
         public static Dictionary<string, string> APIResponseType = new Dictionary<string, string>
         {
-            { "SUCCES", "0" },
+            { "SUCCES", "200" },
         };
 
         // Sigle is what TraitementFunction.getOperator gives for the operator's numbers.

@@ -187,14 +187,14 @@ namespace NorvoNix
         #region Default Constructor
 
         /// <summary>
-        /// The two loads start on the thread pool and are not awaited, so the constructor returns
+        /// The two loads are posted to the main thread and are not awaited, so the constructor returns
         /// before the lists are filled. They only touch list, selection and flag properties, never
-        /// CanExecute, so they can run before the commands below are assigned.
+        /// CanExecute.
         /// </summary>
         public EnvoieMobileMoneyViewModel()
         {
-            Task.Run(async () => await GetAccountForCurrentUser());
-            Task.Run(async () => await ReloadOperateur());
+            Device.BeginInvokeOnMainThread(async () => await GetAccountForCurrentUser());
+            Device.BeginInvokeOnMainThread(async () => await ReloadOperateur());
 
             // Each command is enabled only while CanExecute is false, so a second tap is refused
             // until the running command resets the flag.
@@ -371,7 +371,7 @@ namespace NorvoNix
                         // showing the exception message.
                         string apiResult = apiResponse.Data.ToString();
 
-                        if (apiResponse.Status.ToString() != DonneesStatiques.APIResponseType["SUCCES"])
+                        if (apiResponse.Status.ToString() == DonneesStatiques.APIResponseType["SUCCES"])
                         {
                             // An empty result from Init shows ErrorInitTransaction and no
                             // confirmation.
@@ -438,7 +438,7 @@ namespace NorvoNix
 
                                             string apiResultMake = apiResponseMake.Data.ToString();
 
-                                            if (apiResponseMake.Status.ToString() != DonneesStatiques.APIResponseType["SUCCES"])
+                                            if (apiResponseMake.Status.ToString() == DonneesStatiques.APIResponseType["SUCCES"])
                                             {
                                                 // Both branches below replace MainPage with a new
                                                 // HomePage, dropping this page's navigation stack.
@@ -455,7 +455,7 @@ namespace NorvoNix
                                             }
                                             else
                                             {
-                                                popup = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Success, AppResource.FaildTransaction, DynamicPopUpViewModel.EnumInputType.Ok);
+                                                popup = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Faild, AppResource.FaildTransaction, DynamicPopUpViewModel.EnumInputType.Ok);
                                                 await PopupNavigation.Instance.PushAsync(popup, true);
                                                 await popup.PopupClosedTask;
                                                 await PopupNavigation.Instance.PopAllAsync(true);

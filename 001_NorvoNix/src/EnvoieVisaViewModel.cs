@@ -154,9 +154,9 @@ namespace NorvoNix
 
         public EnvoieVisaViewModel()
         {
-            // Runs on the thread pool and is not awaited, so accounts arrive after construction.
-            // The load does not set CanExecute, so it may run before the commands are assigned.
-            Task.Run(async () => await GetAccountForCurrentUser());
+            // Runs on the main thread and is not awaited, so accounts arrive after construction.
+            // The load does not set CanExecute.
+            Device.BeginInvokeOnMainThread(async () => await GetAccountForCurrentUser());
 
             // Each command is enabled only while CanExecute is false, so a running command blocks
             // the others until its popup closes.

@@ -38,7 +38,7 @@ namespace NorvoNix
 
             // The first load starts during construction and is not awaited, so results arrive
             // through property change events after the constructor returns.
-            Task.Run(async () => await GetAccountForCurrentUser());
+            Device.BeginInvokeOnMainThread(async () => await GetAccountForCurrentUser());
 
             // Both reload commands are enabled only while CanExecute is false.
             ReloadAccountCommand = new Command(async () =>
@@ -198,12 +198,12 @@ namespace NorvoNix
                 HaveAccount = true;
                 var ApiParameter = new ApiParameter();
                 var url = ApiParameter.ServeurName + "/Accounts/ListAccout";
-                var client = new HttpClient();
+                using var client = new HttpClient();
                 HttpContent content = new StringContent("");
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Session.Token);
-                var response = await client.GetAsync(url + "?UserId=" + Session.UserId);
+                using var response = await client.GetAsync(url + "?UserId=" + Session.UserId);
                 if (response.IsSuccessStatusCode)
                 {
                     var res = JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync());
@@ -261,12 +261,12 @@ namespace NorvoNix
                 HaveHistory = true;
                 var ApiParameter = new ApiParameter();
                 var url = ApiParameter.ServeurName + "/Accounts/AccoutHistoryFromBank";
-                var client = new HttpClient();
+                using var client = new HttpClient();
                 HttpContent content = new StringContent(JsonConvert.SerializeObject(postData));
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Session.Token);
-                var response = await client.PostAsync(new Uri(url), content);
+                using var response = await client.PostAsync(new Uri(url), content);
                 if (response.IsSuccessStatusCode)
                 {
                     var res = JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync());

@@ -32,6 +32,7 @@ namespace NorvoNix
             base.OnAppearing();
             // Each showing gets a fresh source, so awaiters see only this showing's choice.
             _taskCompletionSource = new TaskCompletionSource<System.Tuple<LanguagePopUpViewModel.EnumOutputType>>();
+            ((LanguagePopUpViewModel)BindingContext).ReturnValue = null;
         }
 
         protected override void OnDisappearing()

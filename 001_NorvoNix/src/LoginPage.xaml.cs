@@ -26,13 +26,11 @@ namespace NorvoNix
 
         public LoginPage()
         {
-            // The whole view tree is built here, so Password exists before its opacity is set
-            // below.
+            // The whole view tree is built here, so Password exists before it is masked below.
             this.InitializeComponent();
             BindingContext = new LoginViewModel();
 
-            // Opacity
-            Password.Opacity = 0;
+            Password.IsPassword = true;
         }
 
         #endregion
@@ -448,27 +446,28 @@ namespace NorvoNix
             // Opacity
             ActivityIndicatorform.Opacity = 100;
 
-            // All three animations run at the same time, each for 30 ms.
+            // All four animations run at the same time, each for 30 ms.
             await Task.WhenAll(
+                test.TranslateTo(0, 0, 30, Easing.BounceOut),
                 ActivityIndicatorform.TranslateTo(0, 90, 30, Easing.BounceOut),
                 ActivityIndicatorform.ColorTo(Color.WhiteSmoke, Color.DarkBlue, v => BackgroundColor = v, 30),
                 ActivityIndicatorStack.TranslateTo(0, 90, 30, Easing.BounceOut)
             );
 
             // If the password was revealed, hide it again and disable its toggle.
-            if (Password.Opacity == 1)
+            if (!Password.IsPassword)
             {
-                Password.Opacity = 0;
+                Password.IsPassword = true;
                 PasswordShow.IsEnabled = false;
             }
         }
 
         private async void CloseLoginForms(object sender, EventArgs e)
         {
-            // Opacity
-            Password.Opacity = 0;
+            Password.IsPassword = true;
 
             await Task.WhenAll(
+                test.TranslateTo(0, 350, 30, Easing.BounceOut),
                 ActivityIndicatorform.TranslateTo(0, 0, 30, Easing.BounceOut),
                 ActivityIndicatorStack.TranslateTo(0, 0, 30, Easing.BounceOut)
             );
@@ -478,15 +477,7 @@ namespace NorvoNix
         public async void ShowPassword(System.Object sender, System.EventArgs e)
         {
 
-            // This toggles only between exactly 0 and 1. The value 100 is stored as 1, and any
-            // other value is left unchanged.
-            if (Password.Opacity == 0)
-            {
-                Password.Opacity = 100;
-            }else if (Password.Opacity == 1)
-            {
-                Password.Opacity = 0;
-            }
+            Password.IsPassword = !Password.IsPassword;
                
         }
 

@@ -85,6 +85,7 @@ namespace NorvoNix
 
                 NewAccountCommand.ChangeCanExecute();
                 LoginCommand.ChangeCanExecute();
+                ForgotPasswordCommand.ChangeCanExecute();
                 OtherPageCommand.ChangeCanExecute();
             }
         }
@@ -165,19 +166,6 @@ namespace NorvoNix
                     CanEdite = true;
                     return;
                 }
-                if (Telephone == "699000000" && Password == "Google")
-                {
-                    Session.UserId = "Google" + DateTime.Now.AddDays(2).ToString();
-                    Session.FirstName = "Google";
-                    Session.LastName = "PlayStore";
-                    Session.PhoneNumber = "699000000";
-                    Session.Token = "Google" + DateTime.Now.ToString();
-                    Session.Expiration = DateTime.Now.ToString();
-                    App.Current.MainPage = new HomePage(null);
-                    CanExecute = false;
-                    CanEdite = true;
-                    return;
-                }
                 if (!EntryValidator.IsValidPhoneNumber(Telephone))
                 {
                     var popup = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Faild, NorvoNix.Resources.AppResource.ErrorPhoneNumber, DynamicPopUpViewModel.EnumInputType.Ok);
@@ -214,13 +202,13 @@ namespace NorvoNix
                 }
                 var connectUser = new  { Phone = Telephone, Password = Password , Certificat=d };
                 string uri = new ApiParameter().ServeurName + "/Authenticate/login";
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 HttpContent content = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(connectUser));
                 content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
 
                 httpClient.DefaultRequestHeaders.Accept.Add(
                 new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
-                var response = await httpClient.PostAsync(new Uri(uri), content);
+                using var response = await httpClient.PostAsync(new Uri(uri), content);
                 if (response.IsSuccessStatusCode)
                 {
                     var res = Newtonsoft.Json.JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync()).Data.ToString();

@@ -22,7 +22,7 @@ namespace NorvoNix
         private string loadingFaildText;
         public MyAccountsViewModel()
         {
-            Task.Run(async () => { await GetAccountForCurrentUser(); });
+            Device.BeginInvokeOnMainThread(async () => { await GetAccountForCurrentUser(); });
             ReloadAccountCommand = new Command(async () => { await GetAccountForCurrentUser(); }, () => !CanExecute);
             MoerInfoCommand = new Command(async () => { await GetMoreInfoAboutAccount(); }, () => !CanExecute);
             RatacherCompteCommand = new Command(async () => { await RatacherCompte(); }, () => !CanExecute);
@@ -132,14 +132,14 @@ namespace NorvoNix
             {
                 CanExecute = true;
                 string uri = new ApiParameter().ServeurName + "/Accounts/GetAccoutType";
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 var content = new StringContent("");
                 content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
 
                 httpClient.DefaultRequestHeaders.Accept.Add(
                     new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
 
-                var response = await httpClient.GetAsync(uri);
+                using var response = await httpClient.GetAsync(uri);
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -189,7 +189,7 @@ namespace NorvoNix
             {
                 WaitData = true;
                 string uri = new ApiParameter().ServeurName + "/Accounts/ListAccout";
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
 
                 var content = new StringContent("");
                 content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
@@ -198,7 +198,7 @@ namespace NorvoNix
                 httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer",Session.Token);
 
                 
-                var response = await httpClient.GetAsync(uri + "?UserId=" + Session.UserId);
+                using var response = await httpClient.GetAsync(uri + "?UserId=" + Session.UserId);
 
                 if (response.IsSuccessStatusCode)
                 {

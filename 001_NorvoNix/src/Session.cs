@@ -30,15 +30,15 @@ namespace NorvoNix
         /// <summary>
         /// Posts the parameters as JSON to the route, with the session's token when there is one.
         /// </summary>
-        public Task<HttpResponseMessage> PostAsync(string route, object param)
+        public async Task<HttpResponseMessage> PostAsync(string route, object param)
         {
-            var client = new HttpClient();
+            using var client = new HttpClient();
             var content = new StringContent(JsonConvert.SerializeObject(param));
             content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             if (Session.Token != null)
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Session.Token);
-            return client.PostAsync(new Uri(ServeurName + route), content);
+            return await client.PostAsync(new Uri(ServeurName + route), content);
         }
 
         /// <summary>
@@ -46,9 +46,9 @@ namespace NorvoNix
         /// </summary>
         public async Task<ObservableCollection<AccountType>> GetAccountTypesAsync()
         {
-            var client = new HttpClient();
+            using var client = new HttpClient();
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-            var response = await client.GetAsync(ServeurName + "/Accounts/GetAccoutType");
+            using var response = await client.GetAsync(ServeurName + "/Accounts/GetAccoutType");
             var res = response.IsSuccessStatusCode ? JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync()).Data?.ToString() : null;
             return string.IsNullOrEmpty(res) ? null : JsonConvert.DeserializeObject<ObservableCollection<AccountType>>(res);
         }

@@ -31,8 +31,8 @@ namespace NorvoNix
             // The loads start without being awaited, so the constructor returns at once. They
             // never set CanExecute, whose setter needs all four commands, and those are only
             // assigned below.
-            Task.Run(async () => await GetAccountForCurrentUser());
-            Task.Run(async () => await ReloadOperateur());
+            Device.BeginInvokeOnMainThread(async () => await GetAccountForCurrentUser());
+            Device.BeginInvokeOnMainThread(async () => await ReloadOperateur());
 
             ReloadAccountCommand = new Command(async () => await GetAccountForCurrentUser(), () => !CanExecute);
             ReloadOperateurCommand = new Command(async () => await ReloadOperateur(), () => !CanExecute);
@@ -282,14 +282,14 @@ namespace NorvoNix
                     iskitecharged="" };
 
                 var uriAdress = new ApiParameter().ServeurName + "/Versement/Init";
-                var client = new HttpClient();
+                using var client = new HttpClient();
                 HttpContent content = new StringContent(JsonConvert.SerializeObject(newVersement));
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 // Each request builds its own HttpClient with the current Session token, so a
                 // refreshed token is picked up on the next call.
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Session.Token);
-                var responseFindAccount = await client.PostAsync(new Uri(uriAdress), content);
+                using var responseFindAccount = await client.PostAsync(new Uri(uriAdress), content);
                 var transactionInfo = "";
                 if (responseFindAccount.IsSuccessStatusCode)
                 {
@@ -297,7 +297,7 @@ namespace NorvoNix
                     var rep = JsonConvert.DeserializeObject<Response>(send);
                     // A null Data throws here, and the outer catch shows the exception message.
                     transactionInfo = rep.Data.ToString();
-                    if (rep.Status.ToString() != DonneesStatiques.APIResponseType["SUCCES"])
+                    if (rep.Status.ToString() == DonneesStatiques.APIResponseType["SUCCES"])
                     {
                         if (!String.IsNullOrEmpty(transactionInfo))
                         {
@@ -337,18 +337,18 @@ namespace NorvoNix
                                     OtpConfirmation = result.Item2
                                 };
                                 var uriAdresse = new ApiParameter().ServeurName + "/Versement/Make";
-                                var client2 = new HttpClient();
+                                using var client2 = new HttpClient();
                                 HttpContent content2 = new StringContent(JsonConvert.SerializeObject(sendTransaction));
                                 content2.Headers.ContentType = new MediaTypeHeaderValue("application/json");
                                 client2.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                                 client2.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Session.Token);
-                                var responseFindAccount2 = await client2.PostAsync(new Uri(uriAdresse), content2);
+                                using var responseFindAccount2 = await client2.PostAsync(new Uri(uriAdresse), content2);
                                 if (responseFindAccount2.IsSuccessStatusCode)
                                 {
                                     var send2 = await responseFindAccount2.Content.ReadAsStringAsync();
                                     var rep2 = JsonConvert.DeserializeObject<Response>(send2);
                                     var responseTransaction = rep2.Data.ToString();
-                                    if (rep2.Status.ToString() != DonneesStatiques.APIResponseType["SUCCES"])
+                                    if (rep2.Status.ToString() == DonneesStatiques.APIResponseType["SUCCES"])
                                     {
                                         // The "OM" abbreviation picks its own success text; every
                                         // other operator gets the MOMO text.
@@ -465,13 +465,13 @@ namespace NorvoNix
             {
                 HaveAccount = true;
                 var uriAdress = new ApiParameter().ServeurName + "/Accounts/ListAccout";
-                var client = new HttpClient();
+                using var client = new HttpClient();
                 HttpContent content = new StringContent("");
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Session.Token);
                 // The user is given as a query string parameter on a GET request.
-                var responseFindAccount = await client.GetAsync(uriAdress + "?UserId=" + Session.UserId);
+                using var responseFindAccount = await client.GetAsync(uriAdress + "?UserId=" + Session.UserId);
                 if (responseFindAccount.IsSuccessStatusCode)
                 {
                     var send = await responseFindAccount.Content.ReadAsStringAsync();

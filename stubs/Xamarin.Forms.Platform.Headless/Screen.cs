@@ -197,8 +197,9 @@ namespace Xamarin.Forms.Platform.Headless
         // Labels inside a tappable view or an item are read as that line's text (sink).
         static void Walk(Element e, List<string> sink, string indent)
         {
-            // A view turned away (rotated) is out of sight, as the home menu when closed.
-            if (e is VisualElement ve && (!ve.IsVisible || ve.Rotation % 360 != 0))
+            // A view turned away (rotated) or slid down by its whole height is out of sight, as the home menu
+            // and the login form when closed.
+            if (e is VisualElement ve && (!ve.IsVisible || ve.Rotation % 360 != 0 || ve.HeightRequest > 0 && ve.TranslationY >= ve.HeightRequest))
                 return;
             int at = -1;
             var tap = (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
