@@ -222,7 +222,7 @@ namespace Xamarin.Forms.Platform.Headless
                     break;
                 case InputView i:
                     var shownText = i is Entry en && en.IsPassword ? new string('*', i.Text?.Length ?? 0) : i.Text;
-                    Add(indent + "{" + i.Placeholder + ": " + shownText + "}" + (i.Opacity == 0 ? " (invisible)" : ""), s => i.Text = s ?? "");
+                    Add(indent + "{" + i.Placeholder + ": " + shownText + "}", s => i.Text = s ?? "");
                     break;
                 case Button b:
                     Add(indent + "[" + (string.IsNullOrEmpty(b.Text) ? Img(b.ImageSource) : b.UpdateFormsText(b.Text, b.TextTransform)) + "]" + (b.IsEnabled ? "" : " (disabled)"),
