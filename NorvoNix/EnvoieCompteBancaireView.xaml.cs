@@ -6,12 +6,12 @@ namespace NorvoNix {
     public partial class EnvoieCompteBancaireView : ContentView {
         public EnvoieCompteBancaireView() {
             InitializeComponent();
-            AccountCarousel.ItemTemplate = new DataTemplate(new ff().LoadDataTemplate);
+            AccountCarousel.ItemTemplate = new DataTemplate(new AccountItemTemplate().LoadDataTemplate);
             // The card-transfer view model fits: its send says coming soon.
             BindingContext = new EnvoieVisaViewModel();
         }
 
-        private sealed partial class ff {
+        private sealed partial class AccountItemTemplate {
             /// <summary>
             /// Builds a new view tree on each call, so every list item gets its own labels, bound
             /// to that item's binding context.

@@ -21,8 +21,8 @@ namespace NorvoNix
             BindingContext = new HistoriqueBankViewModel();
         }
 
-        private object CreateAccountItem() => new fj { parentValues = new object[] { this } }.LoadDataTemplate();
-        private object CreateHistoryItem() => new fk { parentValues = new object[] { this } }.LoadDataTemplate();
+        private object CreateAccountItem() => new AccountItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate();
+        private object CreateHistoryItem() => new HistoryItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate();
 
         /// <summary>
         /// Builds the layout in code; bindings use source this so they read the view's

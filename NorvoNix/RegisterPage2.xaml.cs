@@ -10,21 +10,21 @@ namespace NorvoNix
 	public partial class RegisterPage2 : ContentPage
 	{
         List<string> ListePieces = new List<string>();
-        Picker IdentityType;
+        Picker AccountTypePicker;
         public RegisterPage2 (Account account, ApplicationUser applicationUser, ObservableCollection<AccountType> accountType)
 		{
-			// This creates IdentityType, so it must run before ItemsSource is set.
+			// This creates AccountTypePicker, so it must run before ItemsSource is set.
 			InitializeComponent ();
 
             BindingContext = new Register02ViewModel(account, applicationUser, accountType);
 
             // Labels keep the order of accountType, so the picker's selected index points to the
             // same position in accountType.
-            foreach (var e in accountType)
+            foreach (var type in accountType)
             {
-                ListePieces.Add(e.Libelle);
+                ListePieces.Add(type.Libelle);
             }
-            IdentityType.ItemsSource = ListePieces;
+            AccountTypePicker.ItemsSource = ListePieces;
         }
 	}
 }

@@ -168,7 +168,7 @@ namespace NorvoNix
         {
             // Passes null as the service provider, so the binding is built with no XAML context;
             // the extension must not rely on one.
-            return ((IMarkupExtension<BindingBase>)new TranslateExtension { Text = key }).ProvideValue(null);
+            return new TranslateExtension { Text = key }.ProvideValue(null);
         }
     }
 }

@@ -6,7 +6,7 @@ namespace NorvoNix
 {
     public partial class HistoriqueView : ContentView
     {
-        private sealed partial class fj
+        private sealed partial class AccountItemTemplate
         {
             internal object[] parentValues;
             /// <summary>
@@ -78,7 +78,7 @@ namespace NorvoNix
                 // The markup extension is called directly with no service provider. Its resulting
                 // binding is set below, so the caption follows the translation for "Montant"
                 // instead of fixed text.
-                BindingBase translation = ((IMarkupExtension<BindingBase>)new TranslateExtension { Text = "Montant" }).ProvideValue(null);
+                BindingBase translation = new TranslateExtension { Text = "Montant" }.ProvideValue(null);
                 amountCaption.SetBinding(Label.TextProperty, translation);
                 amountLayout.Children.Add(amountCaption);
 

@@ -101,14 +101,14 @@ namespace NorvoNix
             stepLabel.SetBinding(Label.TextProperty, Translate("EtapeCreationCompte02"));
             Grid.SetRow(stepLabel, 3);
 
-            var identityPicker = new Picker
+            var accountTypePicker = new Picker
             {
                 TextColor = Color.Black,
                 TitleColor = Color.Gray
             };
-            identityPicker.SetBinding(Picker.TitleProperty, Translate("TypeCompte"));
-            identityPicker.SetBinding(Picker.SelectedItemProperty, "TypeCompte");
-            IdentityType = identityPicker;
+            accountTypePicker.SetBinding(Picker.TitleProperty, Translate("TypeCompte"));
+            accountTypePicker.SetBinding(Picker.SelectedItemProperty, "TypeCompte");
+            AccountTypePicker = accountTypePicker;
 
             var form = new FlexLayout
             {
@@ -118,7 +118,7 @@ namespace NorvoNix
                 JustifyContent = FlexJustify.SpaceEvenly,
                 Children =
                 {
-                    FieldSection("TypeCompte", "baseline_credit_card_white_24.png", identityPicker),
+                    FieldSection("TypeCompte", "baseline_credit_card_white_24.png", accountTypePicker),
                     FieldSection("NumeroCompte", "baseline_credit_card_white_24.png", NumericEntry("xxxxxxxxxxxxxxxxxx", "NewAccount.AccountNumber", 18)),
                     FieldSection("CodeAgent", "baseline_phone_white_24.png", NumericEntry("OU890324C", "NewApplicationUser.AgentCode", 6))
                 }
@@ -347,7 +347,7 @@ namespace NorvoNix
         private static BindingBase Translate(string key)
         {
             // Returns a binding rather than a string, so callers attach it with SetBinding.
-            return ((IMarkupExtension<BindingBase>)new TranslateExtension { Text = key }).ProvideValue(null);
+            return new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private static T Resource<T>(string key)

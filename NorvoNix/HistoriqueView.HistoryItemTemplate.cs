@@ -1,4 +1,3 @@
-#pragma warning disable 1591
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -6,7 +5,7 @@ using Xamarin.Forms.Xaml;
 namespace NorvoNix {
     public partial class HistoriqueView : ContentView {
 
-        private sealed partial class fk {
+        private sealed partial class HistoryItemTemplate {
             internal object[] parentValues;
 
             internal object LoadDataTemplate() {
@@ -115,7 +114,7 @@ namespace NorvoNix {
             }
 
             private static BindingBase Translate(string key) {
-                return ((IMarkupExtension<BindingBase>)new TranslateExtension { Text = key }).ProvideValue(null);
+                return new TranslateExtension { Text = key }.ProvideValue(null);
             }
 
             private object FindResource(string key) {
@@ -132,4 +131,3 @@ namespace NorvoNix {
         }
     }
 }
-#pragma warning restore 1591

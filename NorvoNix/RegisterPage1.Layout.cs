@@ -13,7 +13,7 @@ namespace NorvoNix
         private void InitializeComponent()
         {
             object Resource(string key) => Application.Current.Resources[key];
-            BindingBase Translate(string key) => ((IMarkupExtension<BindingBase>)new TranslateExtension { Text = key }).ProvideValue(null);
+            BindingBase Translate(string key) => new TranslateExtension { Text = key }.ProvideValue(null);
 
             IdentityType = new Picker();
             var nameScope = Xamarin.Forms.Internals.NameScope.GetNameScope(this) ?? new Xamarin.Forms.Internals.NameScope();
@@ -125,13 +125,13 @@ namespace NorvoNix
             circlesGrid.Children.Add(circle3);
             firstRegisterPageGrid.Children.Add(circlesGrid);
 
-            var separator2BoxView = new BoxView();
-            Grid.SetRow(separator2BoxView, 2);
-            separator2BoxView.HeightRequest = 1;
-            separator2BoxView.HorizontalOptions = LayoutOptions.FillAndExpand;
-            separator2BoxView.Margin = new Thickness(20, 0);
-            separator2BoxView.BackgroundColor = (Color)Resource("PrimaryColor");
-            firstRegisterPageGrid.Children.Add(separator2BoxView);
+            var separatorBoxView = new BoxView();
+            Grid.SetRow(separatorBoxView, 2);
+            separatorBoxView.HeightRequest = 1;
+            separatorBoxView.HorizontalOptions = LayoutOptions.FillAndExpand;
+            separatorBoxView.Margin = new Thickness(20, 0);
+            separatorBoxView.BackgroundColor = (Color)Resource("PrimaryColor");
+            firstRegisterPageGrid.Children.Add(separatorBoxView);
 
             var titleNouveauCompteLabel = new Label();
             Grid.SetRow(titleNouveauCompteLabel, 3);
