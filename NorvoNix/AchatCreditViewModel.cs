@@ -283,17 +283,16 @@ namespace NorvoNix
                 {
                     var responseString = await response.Content.ReadAsStringAsync();
 
-                    var obj1 = JsonConvert.DeserializeObject<Response>(responseString);
+                    var apiResponse = JsonConvert.DeserializeObject<Response>(responseString);
                     // If Data is null, ToString throws. The outer catch then shows the exception
                     // message.
-                    var hashData = obj1.Data.ToString();
-                    if (obj1.Status.ToString() == DonneesStatiques.APIResponseType["SUCCES"])
+                    var transactionJson = apiResponse.Data.ToString();
+                    if (apiResponse.Status.ToString() == DonneesStatiques.APIResponseType["SUCCES"])
                     {
 
-                        if (!String.IsNullOrEmpty(hashData))
+                        if (!String.IsNullOrEmpty(transactionJson))
                         {
-                            Transaction transactionInited = new Transaction();
-                            transactionInited = JsonConvert.DeserializeObject<Transaction>(hashData);
+                            Transaction transactionInited = JsonConvert.DeserializeObject<Transaction>(transactionJson);
                             // The net amount shown for confirmation is fees plus amount. For
                             // example, FromFees 100 and Amount 1000 give MontantNet 1100.
                             transactionInited.MontantNet = transactionInited.FromFees + transactionInited.Amount;
@@ -320,25 +319,25 @@ namespace NorvoNix
 
                                 // The second tuple item from the popup is sent as the confirmation
                                 // code for the order Id returned by Init.
-                                var param1 = new { orderID = transactionInited.Id, code = result.Item2 };
+                                var paramMake = new { orderID = transactionInited.Id, code = result.Item2 };
 
 
-                                String url1 = new ApiParameter().ServeurName + "/Airetimes/Make";
+                                String urlMake = new ApiParameter().ServeurName + "/Airetimes/Make";
 
-                                using HttpClient client1 = new HttpClient();
+                                using HttpClient clientMake = new HttpClient();
 
-                                var content1 = new StringContent(JsonConvert.SerializeObject(param1));
-                                content1.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-                                client1.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                                client1.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", NorvoNix.Session.Token);
-                                using var response1 = await client1.PostAsync(new Uri(url1), content1);
-                                if (response1.IsSuccessStatusCode)
+                                var contentMake = new StringContent(JsonConvert.SerializeObject(paramMake));
+                                contentMake.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+                                clientMake.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+                                clientMake.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", NorvoNix.Session.Token);
+                                using var responseMake = await clientMake.PostAsync(new Uri(urlMake), contentMake);
+                                if (responseMake.IsSuccessStatusCode)
                                 {
-                                    var responseString1 = await response1.Content.ReadAsStringAsync();
+                                    var responseStringMake = await responseMake.Content.ReadAsStringAsync();
 
-                                    var obj2 = JsonConvert.DeserializeObject<Response>(responseString1);
-                                    var hash = obj2.Data.ToString();
-                                    if (obj2.Status.ToString() == DonneesStatiques.APIResponseType["SUCCES"])
+                                    var apiResponseMake = JsonConvert.DeserializeObject<Response>(responseStringMake);
+                                    var dataMake = apiResponseMake.Data.ToString();
+                                    if (apiResponseMake.Status.ToString() == DonneesStatiques.APIResponseType["SUCCES"])
                                     {
 
 
@@ -368,9 +367,9 @@ namespace NorvoNix
                                     // A failing status is expected to carry a Response body with a
                                     // Message. A non-JSON body makes deserialization throw, which
                                     // the catch below handles.
-                                    var responseString1 = await response1.Content.ReadAsStringAsync();
-                                    var obj2 = JsonConvert.DeserializeObject<Response>(responseString1);
-                                    DynamicPopUpPage popup = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Faild, obj2.Message, DynamicPopUpViewModel.EnumInputType.Ok);
+                                    var responseStringMake = await responseMake.Content.ReadAsStringAsync();
+                                    var apiResponseMake = JsonConvert.DeserializeObject<Response>(responseStringMake);
+                                    DynamicPopUpPage popup = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Faild, apiResponseMake.Message, DynamicPopUpViewModel.EnumInputType.Ok);
                                     await PopupNavigation.Instance.PushAsync(popup);
                                     var result2 = await popup.PopupClosedTask;
                                     await PopupNavigation.Instance.PopAllAsync();
@@ -396,7 +395,6 @@ namespace NorvoNix
                     }
                     else
                     {
-                        var obj2 = JsonConvert.DeserializeObject<Response>(responseString);
                         DynamicPopUpPage popup = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.CallAPIFaild, DynamicPopUpViewModel.EnumInputType.Ok);
                         await PopupNavigation.Instance.PushAsync(popup);
                         var result = await popup.PopupClosedTask;
@@ -411,8 +409,8 @@ namespace NorvoNix
                     // An HTTP error status: the server's own Message is shown rather than a local
                     // resource string.
                     var responseString = await response.Content.ReadAsStringAsync();
-                    var obj1 = JsonConvert.DeserializeObject<Response>(responseString);
-                    DynamicPopUpPage popup = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Faild, obj1.Message, DynamicPopUpViewModel.EnumInputType.Ok);
+                    var apiResponse = JsonConvert.DeserializeObject<Response>(responseString);
+                    DynamicPopUpPage popup = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Faild, apiResponse.Message, DynamicPopUpViewModel.EnumInputType.Ok);
                     await PopupNavigation.Instance.PushAsync(popup);
                     var result = await popup.PopupClosedTask;
                     await PopupNavigation.Instance.PopAllAsync();
@@ -449,8 +447,6 @@ namespace NorvoNix
                 using HttpClient client = new HttpClient();
 
 
-                var content = new StringContent("");
-                content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", NorvoNix.Session.Token);
                 using var response = await client.GetAsync(url + "?UserId=" + Session.UserId);
@@ -459,12 +455,12 @@ namespace NorvoNix
                 {
                     var responseString = await response.Content.ReadAsStringAsync();
 
-                    var obj = JsonConvert.DeserializeObject<Response>(responseString);
-                    var hashData = obj.Data.ToString();
+                    var apiResponse = JsonConvert.DeserializeObject<Response>(responseString);
+                    var accountsJson = apiResponse.Data.ToString();
 
                     // If Data is the JSON null, this yields a null list, the Count check below
                     // throws, and the catch clears the flag.
-                    UserAccountList = JsonConvert.DeserializeObject<ObservableCollection<Account>>(hashData);
+                    UserAccountList = JsonConvert.DeserializeObject<ObservableCollection<Account>>(accountsJson);
 
                     if (UserAccountList.Count == 0)
                     {

@@ -153,13 +153,13 @@ namespace NorvoNix
                 if (response.IsSuccessStatusCode)
                 {
                     var responseString = await response.Content.ReadAsStringAsync();
-                    var obj1 = JsonConvert.DeserializeObject<Response>(responseString);
-                    var hashData = obj1.Data.ToString();
+                    var apiResponse = JsonConvert.DeserializeObject<Response>(responseString);
+                    var accountJson = apiResponse.Data.ToString();
                     // Empty data counts as failure, even when the HTTP status was a success.
-                    if (!String.IsNullOrEmpty(hashData))
+                    if (!String.IsNullOrEmpty(accountJson))
                     {
                         Account = new Account();
-                        Account = JsonConvert.DeserializeObject<Account>(hashData);
+                        Account = JsonConvert.DeserializeObject<Account>(accountJson);
 
                         // Step two receives the server's Account, hosted in a new HomePage that
                         // replaces the current root.
@@ -183,8 +183,8 @@ namespace NorvoNix
                 {
                     // An HTTP error status: the Message from the server's Response body is shown.
                     var responseString = await response.Content.ReadAsStringAsync();
-                    var obj1 = JsonConvert.DeserializeObject<Response>(responseString);
-                    DynamicPopUpPage popup = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Faild, obj1.Message, DynamicPopUpViewModel.EnumInputType.Ok);
+                    var apiResponse = JsonConvert.DeserializeObject<Response>(responseString);
+                    DynamicPopUpPage popup = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Faild, apiResponse.Message, DynamicPopUpViewModel.EnumInputType.Ok);
                     await PopupNavigation.Instance.PushAsync(popup);
                     var result = await popup.PopupClosedTask;
                     await PopupNavigation.Instance.PopAllAsync();

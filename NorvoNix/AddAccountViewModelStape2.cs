@@ -54,13 +54,13 @@ namespace NorvoNix
                 }
                 var param = new { account.AccountNumber, account.AccountTypeId, UserId = Session.UserId, Otp = OTP };
                 var response = await new ApiParameter().PostAsync("/Accounts/AddBankAccountStepTwo", param);
-                var obj1 = JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync());
+                var apiResponse = JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync());
                 if (!response.IsSuccessStatusCode)
                 {
-                    await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, obj1.Message);
+                    await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, apiResponse.Message);
                     return;
                 }
-                if (string.IsNullOrEmpty(obj1.Data?.ToString()))
+                if (string.IsNullOrEmpty(apiResponse.Data?.ToString()))
                 {
                     await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.AddAccountFaild);
                     return;

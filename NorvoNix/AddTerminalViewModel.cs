@@ -66,10 +66,10 @@ namespace NorvoNix
                     return;
                 }
                 var response = await new ApiParameter().PostAsync("/Authenticate/AddTerminal", new { Phone = Telephone, Password, IdentityNumber });
-                var obj1 = JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync());
-                if (!response.IsSuccessStatusCode || string.IsNullOrEmpty(obj1.Data?.ToString()))
+                var apiResponse = JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync());
+                if (!response.IsSuccessStatusCode || string.IsNullOrEmpty(apiResponse.Data?.ToString()))
                 {
-                    await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, obj1.Message ?? Resources.AppResource.CallAPIFaild);
+                    await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, apiResponse.Message ?? Resources.AppResource.CallAPIFaild);
                     return;
                 }
                 // Item1 says how the popup closed, Item2 carries the OTP typed in Champ01.
@@ -80,11 +80,11 @@ namespace NorvoNix
                 if (result == null || result.Item1 == DynamicPopUpViewModel.EnumOutputType.Cancel)
                     return;
                 response = await new ApiParameter().PostAsync("/Authenticate/ConfirmTerminal", new { Phone = Telephone, Password, IdentityNumber, Otp = result.Item2 });
-                obj1 = JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync());
-                var certificate = obj1.Data?.ToString();
+                apiResponse = JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync());
+                var certificate = apiResponse.Data?.ToString();
                 if (!response.IsSuccessStatusCode || string.IsNullOrEmpty(certificate))
                 {
-                    await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, obj1.Message ?? Resources.AppResource.CallAPIFaild);
+                    await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, apiResponse.Message ?? Resources.AppResource.CallAPIFaild);
                     return;
                 }
                 await SecureStorage.SetAsync(TraitementFunction.Sha512(TraitementFunction.EncryptStringWithMD5(Telephone)), certificate);

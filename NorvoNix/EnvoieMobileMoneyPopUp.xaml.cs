@@ -13,10 +13,10 @@ namespace NorvoNix
 
         public Task<Tuple<DynamicPopUpViewModel.EnumOutputType, string, string, string, string, string, string>> PopupClosedTask => _taskCompletionSource.Task;
 
-        public EnvoieMobileMoneyPopUp(Transaction transact)
+        public EnvoieMobileMoneyPopUp(Transaction transaction)
         {
             InitializeComponent();
-            BindingContext = new DynamicPopUpViewModel(transact);
+            BindingContext = new DynamicPopUpViewModel(transaction);
         }
 
         protected override void OnAppearing()

@@ -377,8 +377,7 @@ namespace NorvoNix
                             // confirmation.
                             if (!String.IsNullOrEmpty(apiResult))
                             {
-                                Transaction transactionInited = new Transaction();
-                                transactionInited = JsonConvert.DeserializeObject<Transaction>(apiResult);
+                                Transaction transactionInited = JsonConvert.DeserializeObject<Transaction>(apiResult);
 
                                 // The total shown for confirmation is fees plus amount. For
                                 // example, FromFees 150 and Amount 5000 give MontantNet 5150.
@@ -473,10 +472,10 @@ namespace NorvoNix
                                             // A non-success Make status shows the server's
                                             // Message. A body that does not deserialize to a
                                             // Response throws and lands in the catch.
-                                            var contentFromResponse8 = await responseMake.Content.ReadAsStringAsync();
-                                            Response apiResponse8 = JsonConvert.DeserializeObject<Response>(contentFromResponse8);
+                                            var contentFromResponseMake = await responseMake.Content.ReadAsStringAsync();
+                                            Response apiResponseMake = JsonConvert.DeserializeObject<Response>(contentFromResponseMake);
 
-                                            popup = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Faild, apiResponse8.Message, DynamicPopUpViewModel.EnumInputType.Ok);
+                                            popup = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Faild, apiResponseMake.Message, DynamicPopUpViewModel.EnumInputType.Ok);
                                             await PopupNavigation.Instance.PushAsync(popup, true);
                                             await popup.PopupClosedTask;
                                             await PopupNavigation.Instance.PopAllAsync(true);
@@ -510,9 +509,6 @@ namespace NorvoNix
                         }
                         else
                         {
-                            var contentFromResponse9 = await response.Content.ReadAsStringAsync();
-                            Response apiResponse9 = JsonConvert.DeserializeObject<Response>(contentFromResponse9);
-
                             popup = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Faild, AppResource.CallAPIFaild, DynamicPopUpViewModel.EnumInputType.Ok);
                             await PopupNavigation.Instance.PushAsync(popup, true);
                             await popup.PopupClosedTask;
@@ -564,8 +560,6 @@ namespace NorvoNix
                 string url = new ApiParameter().ServeurName + "/Accounts/ListAccout";
                 using (var handlerCurrentClient = new HttpClient())
                 {
-                    HttpContent contentPost = new StringContent("");
-                    contentPost.Headers.ContentType = new MediaTypeHeaderValue("application/json");
                     handlerCurrentClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                     //Entete http, info user
                     handlerCurrentClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Session.Token);

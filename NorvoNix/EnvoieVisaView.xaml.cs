@@ -130,7 +130,7 @@ namespace NorvoNix
             BenefPaysLabel.Text = $"PAYS DE RESIDENCE : {benefPays}";
             // A null birth date shows as empty. Otherwise it uses the current culture's short date
             // pattern.
-            BenefDateNaissanceLabel.Text = $"DATE DE NAISSANCE : {((benefDateNaissance == null) ? "" : Convert.ToDateTime(benefDateNaissance).ToString("d"))}";
+            BenefDateNaissanceLabel.Text = $"DATE DE NAISSANCE : {((benefDateNaissance == null) ? "" : benefDateNaissance.Value.ToString("d"))}";
             BenefVillePaysLabel.Text = $"DELIVRE A : {benefVillePays}";
             BenefTelephoneLabel.Text = $"TELEPHONE : +{benefTelephone}";
             BenefEmailLabel.Text = $"EMAIL : {benefEmail}";
@@ -143,12 +143,12 @@ namespace NorvoNix
             DependencyService.Get<ISaveImage>().SaveImageAsync(IndicatorViewAccountLayout, "NorvoNix_Envoie_visa");
             // On Android the width comes from pixels divided by density, so 1080 px at density 3
             // gives 360 - 35 = 325. Other platforms use the main page width minus 55.
-            ImageStack.WidthRequest = Convert.ToDouble(((Device.RuntimePlatform == Device.Android) ? (DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density) : App.Current.MainPage.Width) - ((Device.RuntimePlatform == Device.Android) ? 35 : 55));
+            ImageStack.WidthRequest = ((Device.RuntimePlatform == Device.Android) ? (DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density) : App.Current.MainPage.Width) - ((Device.RuntimePlatform == Device.Android) ? 35 : 55);
             // The refusal section shows only when the key maps to "Echec", which uppercases to
             // "ECHEC". Only the raw key "ECHEC" produces that; "EXECUTEE_ECHEC" maps to "Echec de
             // l'envoi" and leaves the section hidden.
             RefusLayout.IsVisible = GetStatut(traceId).ToUpper() == "ECHEC";
-            MessageCopyTraceIdFrame.WidthRequest = Convert.ToDouble(((Device.RuntimePlatform == Device.Android) ? (DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density) : App.Current.MainPage.Width) - 50);
+            MessageCopyTraceIdFrame.WidthRequest = ((Device.RuntimePlatform == Device.Android) ? (DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density) : App.Current.MainPage.Width) - 50;
             // The indicator shows 3 pages normally and 2 when the refusal section is visible.
             if (!RefusLayout.IsVisible)
             {

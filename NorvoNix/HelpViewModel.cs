@@ -12,11 +12,11 @@ namespace NorvoNix
         public HelpViewModel()
         {
             // Both commands pass the bound parameter straight through as the phone number.
-            SendMessageCommand = new AsyncCommand<string>((objet) => {
-                return SendMessage(objet);
+            SendMessageCommand = new AsyncCommand<string>((numero) => {
+                return SendMessage(numero);
             });
-            MakeCallCommand = new AsyncCommand<string>((objet) => {
-                return MakeCall(objet);
+            MakeCallCommand = new AsyncCommand<string>((numero) => {
+                return MakeCall(numero);
             });
 
         }

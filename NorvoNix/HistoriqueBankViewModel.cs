@@ -196,8 +196,7 @@ namespace NorvoNix
             try
             {
                 HaveAccount = true;
-                var ApiParameter = new ApiParameter();
-                var url = ApiParameter.ServeurName + "/Accounts/ListAccout";
+                var url = new ApiParameter().ServeurName + "/Accounts/ListAccout";
                 using var client = new HttpClient();
                 HttpContent content = new StringContent("");
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
@@ -259,8 +258,7 @@ namespace NorvoNix
                     OperationPoint = "BOTH"
                 };
                 HaveHistory = true;
-                var ApiParameter = new ApiParameter();
-                var url = ApiParameter.ServeurName + "/Accounts/AccoutHistoryFromBank";
+                var url = new ApiParameter().ServeurName + "/Accounts/AccoutHistoryFromBank";
                 using var client = new HttpClient();
                 HttpContent content = new StringContent(JsonConvert.SerializeObject(postData));
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");

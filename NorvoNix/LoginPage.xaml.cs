@@ -19,7 +19,7 @@ namespace NorvoNix
         Button Drapeau, NouveauCompte;
         Entry Password;
         ImageButton PasswordShow;
-        StackLayout test, ActivityIndicatorStack;
+        StackLayout LoginFormStack, ActivityIndicatorStack;
         ActivityIndicator ActivityIndicatorform;
 
         #region Constructeur
@@ -384,7 +384,7 @@ namespace NorvoNix
             };
             Grid.SetRow(formGrid, 2);
 
-            test = new StackLayout
+            LoginFormStack = new StackLayout
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 HeightRequest = 350,
@@ -393,7 +393,7 @@ namespace NorvoNix
                 Padding = new Thickness(0),
                 Children = { formGrid }
             };
-            Grid.SetRow(test, 2);
+            Grid.SetRow(LoginFormStack, 2);
 
             var mainGrid = new Grid
             {
@@ -403,7 +403,7 @@ namespace NorvoNix
                     new RowDefinition { Height = GridLength.Star },
                     new RowDefinition { Height = new GridLength(350) }
                 },
-                Children = { topStack, bottomGrid, test }
+                Children = { topStack, bottomGrid, LoginFormStack }
             };
 
             // Activity indicator
@@ -448,7 +448,7 @@ namespace NorvoNix
 
             // All four animations run at the same time, each for 30 ms.
             await Task.WhenAll(
-                test.TranslateTo(0, 0, 30, Easing.BounceOut),
+                LoginFormStack.TranslateTo(0, 0, 30, Easing.BounceOut),
                 ActivityIndicatorform.TranslateTo(0, 90, 30, Easing.BounceOut),
                 ActivityIndicatorform.ColorTo(Color.WhiteSmoke, Color.DarkBlue, v => BackgroundColor = v, 30),
                 ActivityIndicatorStack.TranslateTo(0, 90, 30, Easing.BounceOut)
@@ -467,7 +467,7 @@ namespace NorvoNix
             Password.IsPassword = true;
 
             await Task.WhenAll(
-                test.TranslateTo(0, 350, 30, Easing.BounceOut),
+                LoginFormStack.TranslateTo(0, 350, 30, Easing.BounceOut),
                 ActivityIndicatorform.TranslateTo(0, 0, 30, Easing.BounceOut),
                 ActivityIndicatorStack.TranslateTo(0, 0, 30, Easing.BounceOut)
             );

@@ -188,8 +188,8 @@ namespace NorvoNix
                     CanEdite = true;
                     return;
                 }
-                var d = await SecureStorage.GetAsync(TraitementFunction.Sha512(TraitementFunction.EncryptStringWithMD5(Telephone)));
-                if (string.IsNullOrEmpty(d))
+                var certificat = await SecureStorage.GetAsync(TraitementFunction.Sha512(TraitementFunction.EncryptStringWithMD5(Telephone)));
+                if (string.IsNullOrEmpty(certificat))
                 {
                     var popup = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Faild, NorvoNix.Resources.AppResource.ErrorCertificat, DynamicPopUpViewModel.EnumInputType.Ok);
                     await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(popup);
@@ -200,7 +200,7 @@ namespace NorvoNix
                     CanEdite = true;
                     return;
                 }
-                var connectUser = new  { Phone = Telephone, Password = Password , Certificat=d };
+                var connectUser = new  { Phone = Telephone, Password = Password , Certificat=certificat };
                 string uri = new ApiParameter().ServeurName + "/Authenticate/login";
                 using var httpClient = new HttpClient();
                 HttpContent content = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(connectUser));
@@ -211,18 +211,17 @@ namespace NorvoNix
                 using var response = await httpClient.PostAsync(new Uri(uri), content);
                 if (response.IsSuccessStatusCode)
                 {
-                    var res = Newtonsoft.Json.JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync()).Data.ToString();
+                    var loginData = Newtonsoft.Json.JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync()).Data.ToString();
 
-                    if (!string.IsNullOrEmpty(res))
+                    if (!string.IsNullOrEmpty(loginData))
                     {
-                        var converted = new LoginResponse();
-                        converted = Newtonsoft.Json.JsonConvert.DeserializeObject<LoginResponse>(res);
-                        Session.UserId = converted.UserId;
-                        Session.FirstName = converted.FirstName;
-                        Session.LastName = converted.LastName;
-                        Session.PhoneNumber = converted.Phone;
-                        Session.Token = converted.Token;
-                        Session.Expiration = converted.Expiration;
+                        var loginResponse = Newtonsoft.Json.JsonConvert.DeserializeObject<LoginResponse>(loginData);
+                        Session.UserId = loginResponse.UserId;
+                        Session.FirstName = loginResponse.FirstName;
+                        Session.LastName = loginResponse.LastName;
+                        Session.PhoneNumber = loginResponse.Phone;
+                        Session.Token = loginResponse.Token;
+                        Session.Expiration = loginResponse.Expiration;
 
                         App.Current.MainPage = new HomePage(null);
                         CanExecute = false;
@@ -240,8 +239,8 @@ namespace NorvoNix
                         return;
                     }
                 }
-                var exception = Newtonsoft.Json.JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync());
-                var popup1 = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Faild, exception.Message, DynamicPopUpViewModel.EnumInputType.Ok);
+                var errorResponse = Newtonsoft.Json.JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync());
+                var popup1 = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Faild, errorResponse.Message, DynamicPopUpViewModel.EnumInputType.Ok);
                 await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(popup1);
                 await popup1.PopupClosedTask;
                 await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(true);

@@ -26,8 +26,8 @@ namespace NorvoNix
             ReloadAccountCommand = new Command(async () => { await GetAccountForCurrentUser(); }, () => !CanExecute);
             MoerInfoCommand = new Command(async () => { await GetMoreInfoAboutAccount(); }, () => !CanExecute);
             RatacherCompteCommand = new Command(async () => { await RatacherCompte(); }, () => !CanExecute);
-            ShowAccountBalanceCommand = new Command(async () => { await ShowAccountBalance(); }, () => !CanExecute);
-            ShowAccountNumberUserCommand = new Command(async () => { await ShowAccountNumberUser(); }, () => !CanExecute);
+            ShowAccountBalanceCommand = new Command(async () => { await ShowHideAccountNumber(); }, () => !CanExecute);
+            ShowAccountNumberUserCommand = new Command(async () => { await ShowHideBalance(); }, () => !CanExecute);
 
         }
 
@@ -276,7 +276,7 @@ namespace NorvoNix
             }
         }
 
-        private async Task ShowAccountBalance()
+        private async Task ShowHideAccountNumber()
         {
             await Task.Delay(100);
             CanExecute = true;
@@ -293,7 +293,7 @@ namespace NorvoNix
                 CanExecute = false;
             }
         }
-        private async Task ShowAccountNumberUser()
+        private async Task ShowHideBalance()
         {
             await Task.Delay(100);
             CanExecute = true;

@@ -69,18 +69,18 @@ namespace NorvoNix.ViewModels
                     NewApplicationUser.AgentCode
                 };
                 var response = await new ApiParameter().PostAsync("/Authenticate/Register", param);
-                var obj1 = JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync());
+                var apiResponse = JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync());
                 if (!response.IsSuccessStatusCode)
                 {
-                    await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, obj1.Message);
+                    await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, apiResponse.Message);
                     return;
                 }
-                if (string.IsNullOrEmpty(obj1.Data?.ToString()))
+                if (string.IsNullOrEmpty(apiResponse.Data?.ToString()))
                 {
                     await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, Resources.AppResource.CallAPIFaild);
                     return;
                 }
-                await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Success, obj1.Data.ToString());
+                await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Success, apiResponse.Data.ToString());
                 App.Current.MainPage = new LoginPage();
             }
             catch (Exception ex)

@@ -58,10 +58,10 @@ namespace NorvoNix
                 }
                 var param = new { UserId = Session.UserId, OldPin = LassPin, NewPin };
                 var response = await new ApiParameter().PostAsync("/Authenticate/ChangePin", param);
-                var obj1 = JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync());
-                if (!response.IsSuccessStatusCode || string.IsNullOrEmpty(obj1.Data?.ToString()))
+                var apiResponse = JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync());
+                if (!response.IsSuccessStatusCode || string.IsNullOrEmpty(apiResponse.Data?.ToString()))
                 {
-                    await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, obj1.Message ?? Resources.AppResource.CallAPIFaild);
+                    await DynamicPopUpPage.Show(DynamicPopUpViewModel.EnumTitleType.Faild, apiResponse.Message ?? Resources.AppResource.CallAPIFaild);
                     return;
                 }
                 LassPin = NewPin = ConfirmPin = null;

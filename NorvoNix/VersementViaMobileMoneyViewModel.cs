@@ -281,7 +281,7 @@ namespace NorvoNix
                     typeaccountId = SelectedAccount.AccountTypeId,
                     iskitecharged="" };
 
-                var uriAdress = new ApiParameter().ServeurName + "/Versement/Init";
+                var urlInit = new ApiParameter().ServeurName + "/Versement/Init";
                 using var client = new HttpClient();
                 HttpContent content = new StringContent(JsonConvert.SerializeObject(newVersement));
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
@@ -289,20 +289,19 @@ namespace NorvoNix
                 // Each request builds its own HttpClient with the current Session token, so a
                 // refreshed token is picked up on the next call.
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Session.Token);
-                using var responseFindAccount = await client.PostAsync(new Uri(uriAdress), content);
+                using var responseInit = await client.PostAsync(new Uri(urlInit), content);
                 var transactionInfo = "";
-                if (responseFindAccount.IsSuccessStatusCode)
+                if (responseInit.IsSuccessStatusCode)
                 {
-                    var send = await responseFindAccount.Content.ReadAsStringAsync();
-                    var rep = JsonConvert.DeserializeObject<Response>(send);
+                    var responseString = await responseInit.Content.ReadAsStringAsync();
+                    var apiResponse = JsonConvert.DeserializeObject<Response>(responseString);
                     // A null Data throws here, and the outer catch shows the exception message.
-                    transactionInfo = rep.Data.ToString();
-                    if (rep.Status.ToString() == DonneesStatiques.APIResponseType["SUCCES"])
+                    transactionInfo = apiResponse.Data.ToString();
+                    if (apiResponse.Status.ToString() == DonneesStatiques.APIResponseType["SUCCES"])
                     {
                         if (!String.IsNullOrEmpty(transactionInfo))
                         {
-                            Transaction transactionInited = new Transaction();
-                            transactionInited = JsonConvert.DeserializeObject<Transaction>(transactionInfo);
+                            Transaction transactionInited = JsonConvert.DeserializeObject<Transaction>(transactionInfo);
                             // MontantNet is the total taken from the wallet, fees plus amount: an
                             // Amount of 10000 with FromFees of 150 shows 10150.
                             transactionInited.MontantNet = transactionInited.FromFees + transactionInited.Amount;
@@ -336,19 +335,19 @@ namespace NorvoNix
                                     TransactionId = transactionInited.Id,
                                     OtpConfirmation = result.Item2
                                 };
-                                var uriAdresse = new ApiParameter().ServeurName + "/Versement/Make";
+                                var urlMake = new ApiParameter().ServeurName + "/Versement/Make";
                                 using var client2 = new HttpClient();
                                 HttpContent content2 = new StringContent(JsonConvert.SerializeObject(sendTransaction));
                                 content2.Headers.ContentType = new MediaTypeHeaderValue("application/json");
                                 client2.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                                 client2.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Session.Token);
-                                using var responseFindAccount2 = await client2.PostAsync(new Uri(uriAdresse), content2);
-                                if (responseFindAccount2.IsSuccessStatusCode)
+                                using var responseMake = await client2.PostAsync(new Uri(urlMake), content2);
+                                if (responseMake.IsSuccessStatusCode)
                                 {
-                                    var send2 = await responseFindAccount2.Content.ReadAsStringAsync();
-                                    var rep2 = JsonConvert.DeserializeObject<Response>(send2);
-                                    var responseTransaction = rep2.Data.ToString();
-                                    if (rep2.Status.ToString() == DonneesStatiques.APIResponseType["SUCCES"])
+                                    var responseStringMake = await responseMake.Content.ReadAsStringAsync();
+                                    var apiResponseMake = JsonConvert.DeserializeObject<Response>(responseStringMake);
+                                    var responseTransaction = apiResponseMake.Data.ToString();
+                                    if (apiResponseMake.Status.ToString() == DonneesStatiques.APIResponseType["SUCCES"])
                                     {
                                         // The "OM" abbreviation picks its own success text; every
                                         // other operator gets the MOMO text.
@@ -391,9 +390,9 @@ namespace NorvoNix
                                     // A non-success HTTP status is expected to carry a Response
                                     // body whose Message is shown. A body that is not such JSON
                                     // throws and lands in the catch.
-                                    var send1 = await responseFindAccount2.Content.ReadAsStringAsync();
-                                    var rep1 = JsonConvert.DeserializeObject<Response>(send1);
-                                    var popup = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Faild, rep1.Message, DynamicPopUpViewModel.EnumInputType.Ok);
+                                    var responseStringMake = await responseMake.Content.ReadAsStringAsync();
+                                    var apiResponseMake = JsonConvert.DeserializeObject<Response>(responseStringMake);
+                                    var popup = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Faild, apiResponseMake.Message, DynamicPopUpViewModel.EnumInputType.Ok);
                                     await PopupNavigation.Instance.PushAsync(popup);
                                     await popup.PopupClosedTask;
                                     await PopupNavigation.Instance.PopAllAsync();
@@ -422,7 +421,6 @@ namespace NorvoNix
                     }
                     else
                     {
-                        JsonConvert.DeserializeObject<Response>(send);
                         var popup = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Faild, AppResource.CallAPIFaild, DynamicPopUpViewModel.EnumInputType.Ok);
                         await PopupNavigation.Instance.PushAsync(popup);
                         await popup.PopupClosedTask;
@@ -435,9 +433,9 @@ namespace NorvoNix
                 else
                 {
                     // The server's own message is shown for a rejected Init request.
-                    var send = await responseFindAccount.Content.ReadAsStringAsync();
-                    var rep = JsonConvert.DeserializeObject<Response>(send);
-                    var popup = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Faild, rep.Message, DynamicPopUpViewModel.EnumInputType.Ok);
+                    var responseString = await responseInit.Content.ReadAsStringAsync();
+                    var apiResponse = JsonConvert.DeserializeObject<Response>(responseString);
+                    var popup = new DynamicPopUpPage(DynamicPopUpViewModel.EnumTitleType.Faild, apiResponse.Message, DynamicPopUpViewModel.EnumInputType.Ok);
                     await PopupNavigation.Instance.PushAsync(popup);
                     await popup.PopupClosedTask;
                     await PopupNavigation.Instance.PopAllAsync();
@@ -464,19 +462,17 @@ namespace NorvoNix
             try
             {
                 HaveAccount = true;
-                var uriAdress = new ApiParameter().ServeurName + "/Accounts/ListAccout";
+                var url = new ApiParameter().ServeurName + "/Accounts/ListAccout";
                 using var client = new HttpClient();
-                HttpContent content = new StringContent("");
-                content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Session.Token);
                 // The user is given as a query string parameter on a GET request.
-                using var responseFindAccount = await client.GetAsync(uriAdress + "?UserId=" + Session.UserId);
+                using var responseFindAccount = await client.GetAsync(url + "?UserId=" + Session.UserId);
                 if (responseFindAccount.IsSuccessStatusCode)
                 {
-                    var send = await responseFindAccount.Content.ReadAsStringAsync();
-                    var rep = JsonConvert.DeserializeObject<Response>(send);
-                    String accountListString = rep.Data.ToString();
+                    var responseString = await responseFindAccount.Content.ReadAsStringAsync();
+                    var apiResponse = JsonConvert.DeserializeObject<Response>(responseString);
+                    String accountListString = apiResponse.Data.ToString();
                     UserAccountList = JsonConvert.DeserializeObject<ObservableCollection<Account>>(accountListString);
                     // On an empty list, SelectedAccount keeps its previous value, which is null on
                     // first load. Versement then stops on the empty-account check.
