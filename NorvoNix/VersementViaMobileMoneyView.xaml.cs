@@ -133,8 +133,8 @@ namespace NorvoNix
 
                 var name = new Label
                 {
-                    TextColor = (Color)FindResource("PrimaryColor"),
-                    FontFamily = (string)FindResource("RobotoRegular"),
+                    TextColor = (Color)LookupResource("PrimaryColor"),
+                    FontFamily = (string)LookupResource("RobotoRegular"),
                     HorizontalOptions = LayoutOptions.CenterAndExpand,
                     VerticalOptions = LayoutOptions.Center,
                     HorizontalTextAlignment = TextAlignment.Center,
@@ -162,7 +162,7 @@ namespace NorvoNix
                     HorizontalOptions = LayoutOptions.CenterAndExpand,
                     VerticalOptions = LayoutOptions.CenterAndExpand,
                     CornerRadius = 5,
-                    BorderColor = (Color)FindResource("Transparent"),
+                    BorderColor = (Color)LookupResource("Transparent"),
                     Content = content
                 };
 
@@ -175,17 +175,6 @@ namespace NorvoNix
                 root.Children.Add(frame);
                 return root;
             });
-        }
-
-        /// <summary>
-        /// The view's own resources take precedence over application-wide ones. A key found in
-        /// neither makes the indexer throw, and the casts above fail if the value has another type.
-        /// </summary>
-        private object FindResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
         }
 	}
 }
