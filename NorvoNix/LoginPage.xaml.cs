@@ -26,11 +26,8 @@ namespace NorvoNix
 
         public LoginPage()
         {
-            // The whole view tree is built here, so Password exists before it is masked below.
             this.InitializeComponent();
             BindingContext = new LoginViewModel();
-
-            Password.IsPassword = true;
         }
 
         #endregion

@@ -49,8 +49,8 @@ namespace NorvoNix
             using var client = new HttpClient();
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             using var response = await client.GetAsync(ServeurName + "/Accounts/GetAccoutType");
-            var res = response.IsSuccessStatusCode ? JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync()).Data?.ToString() : null;
-            return string.IsNullOrEmpty(res) ? null : JsonConvert.DeserializeObject<ObservableCollection<AccountType>>(res);
+            var typesJson = response.IsSuccessStatusCode ? JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync()).Data?.ToString() : null;
+            return string.IsNullOrEmpty(typesJson) ? null : JsonConvert.DeserializeObject<ObservableCollection<AccountType>>(typesJson);
         }
     }
 }
